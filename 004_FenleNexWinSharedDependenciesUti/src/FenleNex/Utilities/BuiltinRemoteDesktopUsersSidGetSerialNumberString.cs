@@ -1,0 +1,12 @@
+namespace FenleNex.Utilities {
+
+
+    internal class BuiltinRemoteDesktopUsersSidGetSerialNumberString { 
+    
+    
+        internal static bool Flag;
+    
+    
+    }
+
+}

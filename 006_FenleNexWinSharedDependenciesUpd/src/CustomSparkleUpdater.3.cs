@@ -1,0 +1,8 @@
+using NetSparkleUpdater;
+
+namespace FenleNex.Win.SharedDependencies.UpdateController
+{
+    public partial class CustomSparkleUpdater : SparkleUpdater
+    {
+    }
+}

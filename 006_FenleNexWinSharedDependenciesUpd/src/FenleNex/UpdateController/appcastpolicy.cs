@@ -1,0 +1,7 @@
+namespace FenleNex.UpdateController
+{
+    internal class AppcastPolicy
+    {
+        internal static bool Enabled;
+    }
+}

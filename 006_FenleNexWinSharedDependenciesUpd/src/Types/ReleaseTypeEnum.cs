@@ -1,0 +1,12 @@
+namespace FenleNex.Win.SharedDependencies.UpdateController.Types
+{
+    /// <summary>
+    /// Ordered from least to most stable; numeric comparisons rely on RELEASE being highest.
+    /// </summary>
+    public enum ReleaseTypeEnum
+    {
+        ALPHA = 0,
+        BETA = 1,
+        RELEASE = 2,
+    }
+}

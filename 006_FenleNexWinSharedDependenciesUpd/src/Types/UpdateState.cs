@@ -1,0 +1,16 @@
+namespace FenleNex.Win.SharedDependencies.UpdateController.Types
+{
+    /// <summary>
+    /// OFFLINE is distinct from NOUPDATESAVAILABLE: the feed could not be reached.
+    /// </summary>
+    public enum UpdateState
+    {
+        IDLE = 0,
+        CHECKING = 1,
+        UPDATESAVAILABLE = 2,
+        DOWNLOADING = 3,
+        DOWNLOADED = 4,
+        NOUPDATESAVAILABLE = 5,
+        OFFLINE = 6,
+    }
+}

@@ -1,0 +1,9 @@
+namespace DriveLocking.Interfaces
+{
+    public interface ICloudStorage
+    {
+        bool IsAllowed {  get; }
+
+        void SetAllowed(bool isAllowed);
+    }
+}

@@ -1,0 +1,8 @@
+namespace DriveLocking.Interfaces
+{
+    public interface IDriveLocking
+    {
+        LockingResult StartLocking();
+        LockingResult StopLocking();
+    }
+}

@@ -1,0 +1,12 @@
+using System.ComponentModel;
+
+
+namespace DriveLocking.Interfaces
+{
+    public interface IItem : INotifyPropertyChanged
+    {
+        string DriveLetter {  get; }
+        string Label {  get; }
+        string Path {  get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace DriveLocking.Interfaces
+{
+    public enum LockingResult
+    {
+        SUCCESS,
+        ERROR,
+        NONE
+    }
+}

@@ -1,0 +1,6 @@
+namespace Ixveno.Commands;
+
+public interface IEventArgsConverter
+{
+    object Convert(object value, object parameter);
+}

@@ -1,0 +1,6 @@
+/*
+ * Message with no data, signalling that a workspace was created; all instances compare equal.
+ */
+namespace Ixveno.Helpers;
+
+public record WorkspaceCreatedMessage();

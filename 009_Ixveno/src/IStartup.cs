@@ -1,0 +1,6 @@
+namespace Ixveno;
+
+public interface IStartup
+{
+    Task InitializeAsync();
+}

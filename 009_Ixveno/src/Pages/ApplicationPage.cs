@@ -1,0 +1,36 @@
+namespace Ixveno.Pages;
+
+public enum ApplicationPage
+{
+    NoContent = 0,
+    Unlicensed = 1,
+    LicenseActivated = 2,
+    Licensed = 3,
+    LicenseError = 4,
+    LicenseDeactivate = 5,
+    AvidVersionLock = 6,
+    BinLockingActivated = 7,
+    UpdateMediaComposer = 8,
+    UpdateIxveno = 9,
+    MissingMediaComposer = 10,
+    UnsupportedMediaComposer = 11,
+    BinLockingNoVolumes = 12,
+    NoActivationsLeft = 13,
+    TrialRequest = 14,
+    Trial = 15,
+    TrialExpired = 16,
+    WorkspaceError = 17,
+    ExpiredProjectLicense = 18,
+    LicenseProcessing = 19,
+    IncompatibleVersion = 20,
+    InvalidLicenseInfo = 21,
+    PaidUpdate = 22,
+    BinLockingError = 23,
+    WorkspaceImportScanning = 24,
+    WorkspaceImportList = 25,
+    WorkspaceImportAdding = 26,
+
+    CreateWorkspaceGroup = 27,
+    RenameWorkspaceGroup = 28,
+    RemoveWorkspaceGroup = 29,
+}

@@ -1,0 +1,12 @@
+using Ixveno.Animations;
+
+namespace Ixveno.Pages
+{
+	public partial class DeactivateLicensePage : BasePage
+	{
+		public DeactivateLicensePage()
+		{
+			InitializeComponent();
+		}
+	}
+}

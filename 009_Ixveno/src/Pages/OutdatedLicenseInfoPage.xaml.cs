@@ -1,0 +1,15 @@
+/*
+ * Code-behind for the outdated-license page; construction only loads its XAML markup.
+ */
+using Ixveno.Pages.Util;
+
+namespace Ixveno.Pages
+{
+    public partial class OutdatedLicenseInfoPage : BasePage
+    {
+        public OutdatedLicenseInfoPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,15 @@
+/*
+ * Code-behind for the page prompting a tool upgrade; construction only loads its XAML.
+ */
+using Ixveno.Pages.Util;
+
+namespace Ixveno.Pages
+{
+    public partial class UpgradeIxvenoPage : BasePage
+    {
+        public UpgradeIxvenoPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

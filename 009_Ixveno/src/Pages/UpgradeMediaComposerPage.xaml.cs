@@ -1,0 +1,15 @@
+/*
+ * Code-behind for the page prompting an editing-suite upgrade; construction only loads XAML.
+ */
+using Ixveno.Pages.Util;
+
+namespace Ixveno.Pages
+{
+    public partial class UpgradeMediaComposerPage : BasePage
+    {
+        public UpgradeMediaComposerPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

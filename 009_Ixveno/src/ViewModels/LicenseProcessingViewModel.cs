@@ -1,0 +1,9 @@
+namespace Ixveno.ViewModels
+{
+    public class LicenseProcessingViewModel : ViewModelBase
+    {
+        public LicenseProcessingViewModel() : base()
+        {
+        }
+    }
+}

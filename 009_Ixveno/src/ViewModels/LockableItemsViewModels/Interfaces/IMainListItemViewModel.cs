@@ -1,0 +1,7 @@
+namespace Ixveno.ViewModels.LockableItemsViewModels.Interfaces;
+
+public interface IMainListItemViewModel
+{
+    string DisplayName { get; }
+    bool IsVisible { get; set; }
+}

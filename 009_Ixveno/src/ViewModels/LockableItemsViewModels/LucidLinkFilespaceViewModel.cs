@@ -1,0 +1,25 @@
+using DriveLocking;
+using DriveLocking.Interfaces;
+using DriveLocking.LockableItems.Enums;
+using DriveLocking.Items;
+using System.Windows.Media;
+using Ixveno.ViewModels.LockableItemsViewModels.BaseClasses;
+using System.Text.Json;
+using DriveMonitoring.ByteConversion;
+
+namespace Ixveno.ViewModels.LockableItemsViewModels
+{
+    public class LucidLinkFilespaceViewModel : LockableVolumeViewModelAbstractBase
+    {
+        public LucidLinkFilespaceViewModel(IVolume volume) : base(volume)
+        {
+
+        }
+        public override string ToolTip => Volume.Path;
+
+        public override SolidColorBrush Status => IsAllowed ? base.Status : new SolidColorBrush(Colors.Gray);
+
+
+        public bool IsAllowed => ((LucidLinkFilespace)Volume).IsAllowed;
+    }
+}

@@ -1,0 +1,9 @@
+namespace Ixveno.ViewModels
+{
+    internal class NoContentViewModel : ViewModelBase
+    {
+        public NoContentViewModel() : base()
+        {
+        }
+    }
+}

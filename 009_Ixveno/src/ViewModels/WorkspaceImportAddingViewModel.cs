@@ -1,0 +1,9 @@
+namespace Ixveno.ViewModels
+{
+    public class WorkspaceImportAddingViewModel : ViewModelBase
+    {
+        public WorkspaceImportAddingViewModel()
+        {
+        }
+    }
+}
