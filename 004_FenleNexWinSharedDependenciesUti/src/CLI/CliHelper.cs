@@ -3,8 +3,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using CliWrap;
 using CliWrap.Buffered;
-using Meziantou.Framework.Win32;
-using FenleNex.Win.SharedDependencies.Utilities.Win32;
 
 namespace FenleNex.Win.SharedDependencies.Utilities.CLI
 {

@@ -1,5 +1,4 @@
 using System.Security.Cryptography;
-using FenleNex.Win.SharedDependencies.Utilities.Guids.GeneratorTools;
 
 namespace FenleNex.Win.SharedDependencies.Utilities.Guids;
 

@@ -6,6 +6,10 @@ namespace FenleNex.Win.SharedDependencies.Utilities.NamedPipes;
 public class PipeClient : PipeBase {
     private readonly NamedPipeClientStream _client;
 
+    public PipeClient(string pipeName) {
+        _client = new NamedPipeClientStream(".", pipeName, PipeDirection.InOut, PipeOptions.Asynchronous);
+    }
+
     public void SendMessage<T>(T message) {
         var bytes = ToBytes(message);
         _client.Write(bytes, 0, bytes.Length);

@@ -11,6 +11,17 @@ public class PipeServer : PipeBase
         set => _name = value;
     }
 
+    /// <summary>
+    /// The first message a client sends after connecting (see WaitForConnection).
+    /// </summary>
+    public string MessageType { get; private set; }
+
+    public PipeServer(string name)
+    {
+        _name = name;
+        _server = new System.IO.Pipes.NamedPipeServerStream(name, System.IO.Pipes.PipeDirection.InOut, 1, System.IO.Pipes.PipeTransmissionMode.Message, System.IO.Pipes.PipeOptions.Asynchronous);
+    }
+
     public void SendMessage<T>(T message)
     {
         var bytes = ToBytes(message);

@@ -15,10 +15,10 @@ public static class NotificationHelper {
     private static System.Drawing.Icon? m_EmptyIcon;
 
     // main method at the end of which it will be decided whether to send via toast
-    public static void SendNotification(string sMessage1, string sMessage2, string sIconPath, Uri url) {
+    public static void SendNotification(OSVersion os, string appName, string sMessage1, string sMessage2, Uri url) {
         // Below Windows 10 this returns without showing anything and without an error.
-        if (Scope.OperatingSystem >= OSVersion.Windows_10)
-            SendToastNotification(sMessage1, sMessage2, sIconPath, url);
+        if (os >= OSVersion.WIN10)
+            SendToastNotification(sMessage1, sMessage2, appName, url);
     }
 
     // prazdna ikona
@@ -80,8 +80,8 @@ public static class NotificationHelper {
         // identity.
         ToastNotificationManager.CreateToastNotifier(appName).Show(toast);
     }
-    public static void SendNotification(string sMessage1, string sMessage2, string appName) {
-        if (Scope.OperatingSystem >= OSVersion.Windows_10)
+    public static void SendNotification(OSVersion os, string appName, string sMessage1, string sMessage2) {
+        if (os >= OSVersion.WIN10)
             SendToastNotification(sMessage1, sMessage2, appName);
     }
     /// <summary>

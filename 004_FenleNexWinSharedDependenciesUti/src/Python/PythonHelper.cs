@@ -1,8 +1,5 @@
 using System.Reflection;
 using Microsoft.Win32;
-using FenleNex.Win.SharedDependencies.Log;
-using FenleNex.Win.SharedDependencies.Utilities.Env;
-using FenleNex.Win.SharedDependencies.Utilities.Proccess;
 
 namespace FenleNex.Win.SharedDependencies.Utilities.Python;
 
