@@ -18,6 +18,24 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Browser
         /// </summary>
         [DllImport("shell32.dll")]
         public static extern int FindExecutable(string forFile, string? directory, System.Text.StringBuilder result);
+        /// <summary>
+        /// Opens the URL, unchanged, in the user's default browser through the shell. A failure is
+        /// logged and gives false.
+        /// </summary>
+        public static bool OpenInDefaultBrowser(string url)
+        {
+            try
+            {
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(url) { UseShellExecute = true });
+                return true;
+            }
+            catch (Exception ex)
+            {
+                m_Logger.Error($"Could not open '{url}' in the default browser", ex);
+                return false;
+            }
+        }
+
         static BrowserHelper()
         {
             // The logger is named after the declaring type, BrowserHelper.

@@ -26,6 +26,86 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Http
         });
         private static nint[] _dispatchTable;
 
+        static VanityRedirectHelper()
+        {
+            int state = 0, exitState = 0, resumeState = 0;
+            object buffer = null;
+            InitializeBaseUrl(ref state, ref exitState, ref resumeState, ref buffer);
+        }
+
+        /// <summary>
+        /// The one instance, created under the lock on first use.
+        /// </summary>
+        public static VanityRedirectHelper Instance
+        {
+            get
+            {
+                int state = 0, exitState = 0, resumeState = 0;
+                object lockObject = null;
+                bool lockTaken = false;
+                VanityRedirectHelper instance = null;
+                PrepareLock(ref state, ref exitState, ref resumeState, null, ref lockObject, ref lockTaken, ref instance);
+                try
+                {
+                    AcquireLock(ref state, ref exitState, ref resumeState, null, ref lockObject, ref lockTaken, ref instance);
+                    if (state == 2)
+                        CreateInstance(ref state, ref exitState, ref resumeState, null, ref lockObject, ref lockTaken, ref instance);
+                    else
+                        UseExistingInstance(ref state, ref exitState, ref resumeState, null, ref lockObject, ref lockTaken, ref instance);
+                }
+                finally
+                {
+                    CheckLockTaken(ref state, ref exitState, ref resumeState, null, ref lockObject, ref lockTaken, ref instance);
+                    if (state == 5)
+                        ReleaseLock(ref state, ref exitState, ref resumeState, null, ref lockObject, ref lockTaken, ref instance);
+                }
+                return ReturnInstance(ref state, ref exitState, ref resumeState, null, ref lockObject, ref lockTaken, ref instance);
+            }
+        }
+
+        public string BuyLicenseUrl(string slug)
+        {
+            return BuildUrl("buy", slug, string.Empty);
+        }
+
+        public string AddActivationsUrl(string productKey, string slug)
+        {
+            return BuildUrlForProductKey("add-activations", productKey, slug);
+        }
+
+        public string ExtendUrl(string productKey, string slug)
+        {
+            return BuildUrlForProductKey("extend", productKey, slug);
+        }
+
+        /// <summary>
+        /// A null or empty product key gives an empty URL.
+        /// </summary>
+        private string BuildUrlForProductKey(string action, string productKey, string slug)
+        {
+            int state = 0, exitState = 0, resumeState = 0;
+            object payload = null;
+            CheckValue(ref state, ref exitState, ref resumeState, ref payload, productKey);
+            return state == 22
+                ? ReturnEmpty(ref state, ref exitState, ref resumeState, ref payload, productKey)
+                : BuildUrl(action, slug, $"&key={Uri.EscapeDataString(productKey)}");
+        }
+
+        /// <summary>
+        /// BASE_URL, the action, the calling app's name, the given query part and, when there is
+        /// one, the slug that tells which button asked.
+        /// </summary>
+        private string BuildUrl(string action, string slug, string query)
+        {
+            int state = 0, exitState = 0, resumeState = 0;
+            string result = null, target = null;
+            object payload = null;
+            var appName = GetCallingAppName(ref state, ref exitState, ref resumeState);
+            var url = $"{BASE_URL.TrimEnd('/')}/{action}?app={Uri.EscapeDataString(appName)}{query}";
+            CheckSlug(ref state, ref exitState, ref resumeState, ref result, ref payload, ref target, slug, this);
+            return state == 18 ? $"{url}&ref={Uri.EscapeDataString(slug)}" : url;
+        }
+
         /// <summary>
         /// An empty or null slug goes to state 19. Any other slug goes to state 18.
         /// </summary>

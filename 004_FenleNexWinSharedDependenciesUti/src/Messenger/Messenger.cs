@@ -85,6 +85,28 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Messenger
         }
 
         /// <summary>
+        /// Publishes a message to the bus: every subscriber of <typeparamref name="TMessage" />
+        /// gets it, on the sending thread, and it is kept as the latest state of its type for
+        /// subscribers that ask for a resend.
+        /// </summary>
+        /// <typeparam name="TMessage">
+        /// The type of the message.
+        /// </typeparam>
+        /// <param name="message">
+        /// The message to publish.
+        /// </param>
+        public static void Send<TMessage>(TMessage message)
+        {
+            _currentState[typeof(TMessage)] = message;
+
+            if (_subscriptions.TryGetValue(typeof(TMessage), out var subscriptions))
+            {
+                foreach (var subscription in subscriptions)
+                    subscription.Action(message);
+            }
+        }
+
+        /// <summary>
         /// Unsubscribes <paramref name="subscriber" /> from messages of the type
         /// <typeparamref name="TMessage" />.
         /// </summary>

@@ -10,11 +10,39 @@ public static class OSVersionInfo
 
     private static nint[] DispatchTable;
 
+    static OSVersionInfo()
+    {
+        int branch = 0, status = 0, reserved = 0;
+        InitializeKnownOSVersions(ref branch, ref status, ref reserved);
+    }
+
+    /// <summary>
+    /// The Windows version this process runs on. Builds from 22000 up are WIN11; the others are
+    /// looked up by the key platform, major, minor (Win32NT 10.0 gives 2100, WIN10). A system the
+    /// table does not know, any non-Windows one included, gives NOT_SET.
+    /// </summary>
+    public static OSVersion GetOSVersion()
+    {
+        int branch = 0, status = 0, reserved = 0;
+        var os = System.Environment.OSVersion;
+        var message = new DefaultInterpolatedStringHandler(0, 3);
+        var version = OSVersion.NOT_SET;
+        var build = GetCurrentBuild(ref branch, ref status, ref reserved);
+        SelectBuildBranch(ref branch, ref status, ref reserved, ref os, ref message, ref build, ref version);
+        if (branch == 2)
+            return LookUpWindows11(ref branch, ref status, ref reserved, ref os, ref message, ref build, ref version);
+
+        message.AppendFormatted((int)os.Platform);
+        message.AppendFormatted(os.Version.Major);
+        message.AppendFormatted(os.Version.Minor);
+        build = int.Parse(message.ToStringAndClear());
+        return LookUpVersion(ref branch, ref status, ref reserved, ref os, ref message, ref build, ref version);
+    }
+
     private static OSVersion LookUpVersion(ref int branch, ref int status, ref int reserved, ref System.OperatingSystem os, ref DefaultInterpolatedStringHandler message, ref int build, ref OSVersion version)
     {
         version = OSVersion.NOT_SET;
-        // On a missing key TryGetValue sets version to default(OSVersion), not NOT_SET, so the
-        // earlier assignment does not survive a miss.
+        // On a missing key TryGetValue sets version to default(OSVersion), which is NOT_SET.
         KnownOSVersions.TryGetValue(build, out version);
         status = 4;
         return version;
