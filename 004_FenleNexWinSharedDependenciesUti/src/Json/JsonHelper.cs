@@ -112,5 +112,11 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Json
 
             return sb.ToString();
         }
+
+        private static void ForEach<T>(System.Collections.Generic.IEnumerable<T> source, Action<T> action)
+        {
+            foreach (var item in source)
+                action(item);
+        }
     }
 }

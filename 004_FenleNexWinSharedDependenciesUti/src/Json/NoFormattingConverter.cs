@@ -38,7 +38,7 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Json
             // Both values are restored when the using blocks end, even if serialization throws;
             // the formatting is restored first, then the flag.
             using (new PushValue<bool>(true, () => this.CannotWrite, canNotWrite => this.CannotWrite = canNotWrite))
-            using (new PushValue<Formatting>(Formatting.None, () => writer.Formatting, formatting => writer.Formatting = formatting))
+            using (new PushValue<Newtonsoft.Json.Formatting>(Newtonsoft.Json.Formatting.None, () => writer.Formatting, formatting => writer.Formatting = formatting))
             {
                 serializer.Serialize(writer, value);
             }

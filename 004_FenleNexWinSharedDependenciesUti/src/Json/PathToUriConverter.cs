@@ -9,7 +9,7 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Json
     /// </summary>
     public class PathToUriConverter : JsonConverter
     {
-        public override bool CanConvert(Type objectType) => objectType == typeof(bool);
+        public override bool CanConvert(Type objectType) => objectType == typeof(string);
         /// <summary>
         /// Strips leading slashes and turns '/' into '\', so "/a/b" reads as "a\b".
         /// </summary>

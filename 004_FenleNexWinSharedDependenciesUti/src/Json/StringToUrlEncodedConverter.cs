@@ -8,7 +8,7 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Json
 {
     public class StringToUrlEncodedConverter : JsonConverter
     {
-        public override bool CanConvert(Type objectType) => objectType == typeof(bool);
+        public override bool CanConvert(Type objectType) => objectType == typeof(string);
         /// <summary>
         /// Writes the value URL-encoded, so a space becomes '+'; reading decodes it back.
         /// </summary>

@@ -13,7 +13,7 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Json
         /// Parses text such as "2.1.0" into a Version; text that is not a version throws.
         /// </summary>
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer) => (object)new Version(((object)reader.Value).ToString());
-        public override bool CanConvert(Type objectType) => objectType == typeof(bool);
+        public override bool CanConvert(Type objectType) => objectType == typeof(Version);
         /// <summary>
         /// Writes the Version's own text form, so the number of components that were set is kept,
         /// e.g. 2.1 stays "2.1".

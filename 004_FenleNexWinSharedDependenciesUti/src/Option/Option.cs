@@ -17,4 +17,13 @@ public abstract record Option<T>
   public abstract Option<T> Where(Func<T, bool> predicate);
 
   public abstract Option<TResult> Map<TResult>(Func<T, TResult> map);
+
+  public bool IsSome => this is Some<T>;
+
+  public bool IsNone => this is None<T>;
+
+  /// <summary>
+  /// The content; read it only when IsSome.
+  /// </summary>
+  public T Reduce() => ((Some<T>)this).Content;
 }
