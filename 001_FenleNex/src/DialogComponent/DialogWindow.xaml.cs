@@ -1,6 +1,7 @@
 /*
  * Hosts the caller's UserControl in the content area of the borderless dialog shell and sizes the
- * window from that control's minimum size. The window closes on the ✕ button or the Enter key.
+ * window from that control's minimum size. The window closes on the ✕ button or the Enter key,
+ * moves by its title row and resizes by the thumbs along its edges.
  */
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
@@ -42,14 +43,47 @@ namespace DialogComponent
         }
 
         /// <summary>
-        /// Any key release returns focus to the hosted control; Enter also closes the window.
+        /// Any key release returns focus to the hosted control; Enter also closes the window,
+        /// except in a text box that takes Enter as a new line.
         /// </summary>
         private void WindowKeyUpEvent(object sender, KeyEventArgs e)
         {
+            if (e.OriginalSource is TextBoxBase { AcceptsReturn: true })
+                return;
+
             (CustomComponent.Content as UserControl).Focus();
 
             if(e.Key == System.Windows.Input.Key.Enter)
                 this.Close();
+        }
+
+        private void TitleBar_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            DragMove();
+        }
+
+        /// <summary>
+        /// Each thumb moves the edges its name holds, never below the minimum size.
+        /// </summary>
+        private void Thumb_DragDelta(object sender, DragDeltaEventArgs e)
+        {
+            string name = ((Thumb)sender).Name;
+            if (name.Contains("Right"))
+                Width = Math.Max(MinWidth, Width + e.HorizontalChange);
+            if (name.Contains("Bottom"))
+                Height = Math.Max(MinHeight, Height + e.VerticalChange);
+            if (name.Contains("Left"))
+            {
+                double width = Math.Max(MinWidth, Width - e.HorizontalChange);
+                Left += Width - width;
+                Width = width;
+            }
+            if (name.Contains("Top"))
+            {
+                double height = Math.Max(MinHeight, Height - e.VerticalChange);
+                Top += Height - height;
+                Height = height;
+            }
         }
 
         /// <summary>

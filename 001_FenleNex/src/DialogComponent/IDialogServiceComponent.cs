@@ -7,7 +7,6 @@ using FenleNex.Win.SharedDependencies.UIComponents.Components.Ribbon;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
-using FenleNex.Win.SharedDependencies.Utilities.Alerts;
 
 namespace DialogComponent;
 

@@ -31,12 +31,8 @@ namespace FenleNex.Win.SharedDependencies.UIComponents
             set
             {
                 _isButtonVisible = value;
-                // Only false changes the inner button, which it collapses. Setting true afterwards
-                // stores the flag but leaves the button collapsed.
-                if (value == false)
-                {
-                    ALVATROButtonComponent.Visibility = Visibility.Collapsed;
-                }
+                // False collapses the inner button and true shows it again.
+                ALVATROButtonComponent.Visibility = value ? Visibility.Visible : Visibility.Collapsed;
             }
         }
     }

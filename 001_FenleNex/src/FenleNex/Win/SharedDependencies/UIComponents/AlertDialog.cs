@@ -396,9 +396,9 @@ namespace FenleNex.Win.SharedDependencies.UIComponents
 
         /// <summary>
         /// Tags are paired: the text between an opening tag and the next identical tag becomes one
-        /// styled Run. Tags do not nest, so other tags inside a run stay as literal text. Example:
-        /// "md:Hi *bold*there*bold*!" becomes "Hi ", then a bold "there" (found at 9, closing tag
-        /// at 14, length 5), then "!".
+        /// styled Run, and a tag without a partner stays literal text. Tags do not nest, so other
+        /// tags inside a run stay as literal text. Example: "md:Hi *bold*there*bold*!" becomes
+        /// "Hi ", then a bold "there" (found at 9, closing tag at 14, length 5), then "!".
         /// </summary>
         private void ProcessMarkDownText(TextBlock textBlock, String text)
         {
@@ -414,7 +414,7 @@ namespace FenleNex.Win.SharedDependencies.UIComponents
             for (int i = 0; i < text.Length; i++)
             {
                 //handle BOLD
-                if (i + 6 < text.Length - 1 && text.Substring(i, 6) == "*bold*")
+                if (i + 6 < text.Length - 1 && text.Substring(i, 6) == "*bold*" && text.IndexOf("*bold*", i + 6) > -1)
                 {
                     //add regular text (if there is any) before bold
                     textBlock.Inlines.Add(normalText);
@@ -432,7 +432,7 @@ namespace FenleNex.Win.SharedDependencies.UIComponents
 
                 }
                 //handle ITALIC
-                else if (i + 8 < text.Length - 1 && text.Substring(i, 8) == "*italic*")
+                else if (i + 8 < text.Length - 1 && text.Substring(i, 8) == "*italic*" && text.IndexOf("*italic*", i + 8) > -1)
                 {
                     //add regular text (if there is any) before italic
                     textBlock.Inlines.Add(normalText);
@@ -448,7 +448,7 @@ namespace FenleNex.Win.SharedDependencies.UIComponents
 
                 }
                 //handle UNDERLINE
-                else if (i + 11 < text.Length - 1 && text.Substring(i, 11) == "*underline*")
+                else if (i + 11 < text.Length - 1 && text.Substring(i, 11) == "*underline*" && text.IndexOf("*underline*", i + 11) > -1)
                 {
                     //add regular text (if there is any) before underline
                     textBlock.Inlines.Add(normalText);
@@ -464,7 +464,7 @@ namespace FenleNex.Win.SharedDependencies.UIComponents
 
                 }
                 //handle STRIKETHROUGH
-                else if (i + 15 < text.Length - 1 && text.Substring(i, 15) == "*strikethrough*")
+                else if (i + 15 < text.Length - 1 && text.Substring(i, 15) == "*strikethrough*" && text.IndexOf("*strikethrough*", i + 15) > -1)
                 {
                     //add regular text (if there is any) before strikethrough
                     textBlock.Inlines.Add(normalText);

@@ -63,6 +63,8 @@ public partial class Browser : UserControl
 
         WebView.CoreWebView2.AddWebResourceRequestedFilter("*", CoreWebView2WebResourceContext.All);
         WebView.CoreWebView2.LaunchingExternalUriScheme += CoreWebView2_LaunchingExternalUriScheme;
+        // The spinner covers the page only until the first page has loaded.
+        WebView.NavigationCompleted += (s, e) => Spinner.Visibility = Visibility.Collapsed;
 
         WebView.CoreWebView2.Settings.IsStatusBarEnabled = false;
         WebView.CoreWebView2.Settings.AreDefaultContextMenusEnabled = false;

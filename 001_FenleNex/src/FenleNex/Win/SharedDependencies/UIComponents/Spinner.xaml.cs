@@ -1,9 +1,8 @@
 /*
- * Draws a fixed grid of twelve rectangles whose size and fill come from three dependency
- * properties. The properties default to 20 by 20 and a brush with zero alpha, so the shapes are
- * invisible until SpinnerColor is set. The XAML binds the grid's size and each rectangle's fill to
- * these properties by element name. Each property is flagged AffectsRender, so changing it forces
- * a re-render.
+ * Draws twelve rectangles in a turning circle whose size and fill come from three dependency
+ * properties. The properties default to 20 by 20 and a grey brush. The XAML binds the grid's
+ * size and each rectangle's fill to these properties by element name. Each property is flagged
+ * AffectsRender, so changing it forces a re-render.
  */
 using System.Windows;
 using System.Windows.Controls;
@@ -17,9 +16,9 @@ namespace FenleNex.Win.SharedDependencies.UIComponents
     public partial class Spinner : UserControl
     {
         /// <summary>
-        /// Alpha is zero, so the default brush is fully transparent.
+        /// Opaque grey, so a spinner whose caller sets no colour is still seen.
         /// </summary>
-        private static Color m_DefaultValueColor = Color.FromArgb(0, 0, 0, 0);
+        private static Color m_DefaultValueColor = Colors.Gray;
 
 
         #region --[ Dependency Properties ]--
@@ -57,7 +56,7 @@ namespace FenleNex.Win.SharedDependencies.UIComponents
         }
 
         /// <summary>
-        /// A single default brush instance built from the transparent color above. It is used as
+        /// A single default brush instance built from the grey color above. It is used as
         /// the Fill of all twelve rectangles.
         /// </summary>
         public static readonly DependencyProperty SpinnerColorProperty = DependencyProperty.RegisterAttached("SpinnerColor", typeof(SolidColorBrush), typeof(Spinner), new FrameworkPropertyMetadata(new SolidColorBrush(m_DefaultValueColor), FrameworkPropertyMetadataOptions.AffectsRender, OnSpinnerColorChanged));

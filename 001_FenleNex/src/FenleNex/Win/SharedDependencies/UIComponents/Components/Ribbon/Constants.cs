@@ -23,5 +23,9 @@ public enum RibbonState
     UNLICENSED,
     TRIAL,
     UPDATES,
-    HIDDEN
+    HIDDEN,
+    /// <summary>
+    /// The program's name for UPDATES.
+    /// </summary>
+    Available = UPDATES
 }

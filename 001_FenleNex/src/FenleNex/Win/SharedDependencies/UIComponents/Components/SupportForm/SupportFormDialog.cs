@@ -19,7 +19,7 @@ public class SupportFormDialog
 
         dialogService.RegisterDialog<SupportFormView, SupportFormViewModel>();
 
-        // Stays null unless the result callback has run by the time ShowDialog returns.
+        // True when the request was sent; null when the form was cancelled or closed.
         object dialogResult = null;
         dialogService.ShowDialog<SupportFormViewModel>((result) =>
         {

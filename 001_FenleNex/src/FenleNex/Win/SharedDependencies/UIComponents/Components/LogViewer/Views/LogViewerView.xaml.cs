@@ -32,6 +32,7 @@ public partial class LogViewerView : UserControl
         if (e.NewValue is LogViewerViewModel newViewModel)
         {
             newViewModel.LogTextList.CollectionChanged += LogTextList_CollectionChanged;
+            LogViewScrollViewer.ScrollChanged -= ScrollViewer_ScrollChanged;
             LogViewScrollViewer.ScrollChanged += ScrollViewer_ScrollChanged;
         }
     }

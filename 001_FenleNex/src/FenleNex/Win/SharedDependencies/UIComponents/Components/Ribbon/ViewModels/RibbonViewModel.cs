@@ -97,7 +97,7 @@ public class RibbonViewModel : INotifyPropertyChanged
         if (_ribbonInfo.Trial)
         {
             ribbonState = RibbonState.TRIAL;
-            ribbonText = _ribbonInfo.NumberOfDaysLeftInTrial == 0 ? Localized.RibbonTrialExpired : _ribbonInfo.NumberOfDaysLeftInTrial == 1 ? Localized.Ribbon1DayLeftInTrial : $"{_ribbonInfo.NumberOfDaysLeftInTrial} {Localized.RibbonNDaysLeftInTrial}";
+            ribbonText = _ribbonInfo.NumberOfDaysLeftInTrial == 0 ? Localized.RibbonTrialExpired : string.Format(_ribbonInfo.NumberOfDaysLeftInTrial == 1 ? Localized.Ribbon1DayLeftInTrial : Localized.RibbonNDaysLeftInTrial, _ribbonInfo.NumberOfDaysLeftInTrial);
             ribbonVisibility = true;
         }
 
