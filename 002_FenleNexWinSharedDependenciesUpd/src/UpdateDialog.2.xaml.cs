@@ -69,14 +69,15 @@ namespace FenleNex.Win.SharedDependencies.UpdateController.UI.WPF
         /// <summary>
         /// Create the UI Update dialog
         /// </summary>
-        public WPFUpdateUI(string applicationName, BitmapImage applicationLogo, System.Windows.Threading.Dispatcher dispatcher) : base(applicationName)
+        public WPFUpdateUI(string applicationName, BitmapImage applicationLogo, System.Windows.Threading.Dispatcher dispatcher, string windowsWebView2UserDataFolder = null) : base(applicationName)
         {
             _applicationLogo = applicationLogo;
             _dispatcher = dispatcher;
             // The dialog is bound to this object immediately, so every property change below
             // reaches its bindings.
-            _updateDialog = new UpdateDialog(_applicationName);
+            _updateDialog = new UpdateDialog(_applicationName, windowsWebView2UserDataFolder);
             _updateDialog.DataContext = this; 
+            _upToDateDialog = new UpToDateDialog();
         }
 
         #endregion Constructor

@@ -29,8 +29,13 @@ namespace FenleNex.Win.SharedDependencies.UpdateController.UI.WPF
     {
         #region Constructor
 
-        public UpdateDialog(string applicationName)
+        /// <summary>
+        /// The release notes browser keeps its data in windowsWebView2UserDataFolder, or, when that
+        /// is null, in the application's cache folder under AppData.
+        /// </summary>
+        public UpdateDialog(string applicationName, string windowsWebView2UserDataFolder = null)
         {
+            _userDataFolder = windowsWebView2UserDataFolder;
             // Used to build the cache path, so each application gets its own browser data folder
             // under AppData.
             _appName = applicationName;
@@ -79,7 +84,7 @@ namespace FenleNex.Win.SharedDependencies.UpdateController.UI.WPF
         {
             // The result is AppData\<app name>\Cache\ReleaseNotes, for example
             // AppData\Editor\Cache\ReleaseNotes.
-            string userDataFolder = Path.Combine(_appDataPath, _appName, _cacheFolder);
+            string userDataFolder = _userDataFolder ?? Path.Combine(_appDataPath, _appName, _cacheFolder);
             // Migration must happen before InitAsync: once the browser starts, it creates its own
             // EBWebView folder in userDataFolder, and the old cache would then always be deleted
             // instead of moved.
@@ -193,6 +198,7 @@ namespace FenleNex.Win.SharedDependencies.UpdateController.UI.WPF
         /// </summary>
         private string _ReleaseNotesUrl;
         private string _appName;
+        private string _userDataFolder;
         /// <summary>
         /// A relative path joined under the application's AppData folder.
         /// </summary>

@@ -32,10 +32,10 @@ namespace FenleNex.Win.SharedDependencies.UpdateController.UI.WPF
 
         #region Public methods
 
-        public IUpdateUI CreateUpdateUIFactory()
+        public IUpdateUI CreateUpdateUIFactory(string windowsWebView2UserDataFolder)
         {
             // A new instance on every call, so no dialog state carries over between calls.
-            return new WPFUpdateUI(_applicationName, _applicationLogo, _dispatcher);
+            return new WPFUpdateUI(_applicationName, _applicationLogo, _dispatcher, windowsWebView2UserDataFolder);
         }
 
         public async Task InvokeOnUIThreadAsync(Func<Task> action)

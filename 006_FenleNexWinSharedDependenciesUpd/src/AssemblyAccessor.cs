@@ -5,9 +5,9 @@ namespace FenleNex.Win.SharedDependencies.UpdateController
     internal class AssemblyAccessor : NetSparkleUpdater.Interfaces.IAssemblyAccessor
     {
         /// <summary>
-        /// Read by every property below, which dereference it without a null check.
+        /// Read by every property below: the entry assembly, whose version the controller compares.
         /// </summary>
-        private Assembly _assembly;
+        private Assembly _assembly = Assembly.GetEntryAssembly();
 
         public string? AssemblyCopyright
         {

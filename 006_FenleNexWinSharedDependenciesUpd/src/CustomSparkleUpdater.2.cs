@@ -8,40 +8,30 @@ using System.Threading.Tasks;
 using NetSparkleUpdater;
 using NetSparkleUpdater.Enums;
 using NetSparkleUpdater.Interfaces;
+using Sentry;
 
 namespace FenleNex.Win.SharedDependencies.UpdateController
 {
-    public class CustomSparkleUpdater : SparkleUpdater
+    public partial class CustomSparkleUpdater : SparkleUpdater
     {
         public CustomSparkleUpdater(string appcastUrl, ISignatureVerifier signatureVerifier)
             : base(appcastUrl, signatureVerifier)
         {
         }
 
-        protected override async Task RunDownloadedInstaller(string downloadFilePath)
+        public CustomSparkleUpdater(string appcastUrl, ISignatureVerifier signatureVerifier, string referenceAssembly)
+            : base(appcastUrl, signatureVerifier, referenceAssembly)
+        {
+        }
+
+        /// <summary>
+        /// The helper script that runs the installer: on Windows a .cmd, elsewhere a shell script.
+        /// It kills the application first when asked to, and relaunches it afterwards when asked to.
+        /// </summary>
+        private string BuildInstallerScript(string installerCmd, bool isWindows, bool isMacOS, string downloadFilePath)
         {
             string executableName = RestartExecutableName;
             string workingDir = RestartExecutablePath;
-            bool isWindows = RuntimeInformation.IsOSPlatform(OSPlatform.Windows);
-            bool isMacOS = RuntimeInformation.IsOSPlatform(OSPlatform.OSX);
-            string scriptExtension = isWindows ? ".cmd" : ".sh";
-            string batchFilePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + scriptExtension);
-
-            string installerCmd;
-            try
-            {
-                installerCmd = GetInstallerCommand(downloadFilePath);
-                if (!string.IsNullOrWhiteSpace(CustomInstallerArguments))
-                {
-                    installerCmd += " " + CustomInstallerArguments;
-                }
-            }
-            catch (InvalidDataException)
-            {
-                UIFactory?.ShowUnknownInstallerFormatMessage(downloadFilePath);
-                RaiseInstallUpdateFailed(InstallUpdateFailureReason.InstallerFormatUnknown, downloadFilePath);
-                return;
-            }
 
             string processId = ProcessIDToKillBeforeInstallerRuns;
             string killCommand = "";
@@ -53,67 +43,17 @@ namespace FenleNex.Win.SharedDependencies.UpdateController
             string relaunchAfterUpdate = "";
             if (RelaunchAfterUpdate)
             {
-                relaunchAfterUpdate = $"\"{Path.Combine(workingDir, executableName)}\"";
+                string restartPath = Path.Combine(workingDir, executableName);
+                relaunchAfterUpdate = isWindows
+                    ? $"start \"\" \"{restartPath}\""
+                    : $"\"{restartPath}\" &";
             }
 
-            // Write the helper script that runs the installer
-            using (FileStream stream = new FileStream(batchFilePath, FileMode.Create,
-                    FileAccess.ReadWrite, FileShare.None, 4096, true))
-            using (StreamWriter write = new StreamWriter(stream, new UTF8Encoding(false)))
-            {
-                if (isWindows)
-                {
-                    await write.WriteAsync($"@echo off\r\n{killCommand}\r\n{installerCmd}\r\n{relaunchAfterUpdate}\r\n");
-                    write.Close();
-                }
-                else
-                {
-                    await write.WriteAsync("#!/bin/sh\n");
-                    await write.WriteAsync($"{killCommand}\n{installerCmd}\n{relaunchAfterUpdate}\n");
-                    write.Close();
-                }
-            }
-
-            bool started = true;
             if (isWindows)
             {
-                _installerProcess = new Process()
-                {
-                    StartInfo =
-                    {
-                        FileName = batchFilePath,
-                        WindowStyle = ProcessWindowStyle.Hidden,
-                        UseShellExecute = false,
-                        CreateNoWindow = true
-                    }
-                };
-
-                if (RaiseInstallerProcessAboutToStart(_installerProcess, downloadFilePath))
-                {
-                    _installerProcess.Start();
-                }
-                else
-                {
-                    started = false;
-                    RaiseInstallUpdateFailed(InstallUpdateFailureReason.InstallerFailedToStart, downloadFilePath);
-                }
+                return $"@echo off\r\n{killCommand}\r\n{installerCmd}\r\n{relaunchAfterUpdate}\r\n";
             }
-            else
-            {
-                string extension = Path.GetExtension(downloadFilePath);
-                bool waitForExit = !(isMacOS && DoExtensionsMatch(extension, ".pkg"))
-                    && ShouldKillParentProcessWhenStartingInstaller;
-                started = Exec(batchFilePath, waitForExit, downloadFilePath);
-                if (!started)
-                {
-                    RaiseInstallUpdateFailed(InstallUpdateFailureReason.InstallerFailedToStart, downloadFilePath);
-                }
-            }
-
-            if (started && ShouldKillParentProcessWhenStartingInstaller)
-            {
-                await QuitApplication();
-            }
+            return "#!/bin/sh\n" + $"{killCommand}\n{installerCmd}\n{relaunchAfterUpdate}\n";
         }
 
         protected bool Exec(string command, bool waitForExit, string downloadFilePath)
@@ -148,8 +88,9 @@ namespace FenleNex.Win.SharedDependencies.UpdateController
                 }
                 return true;
             }
-            catch (Exception)
+            catch (Exception exp)
             {
+                SentrySdk.CaptureException(exp);
                 return false;
             }
         }

@@ -68,7 +68,15 @@ namespace FenleNex.Win.SharedDependencies.UpdateController
                 // reported as a start failure.
                 if (RaiseInstallerProcessAboutToStart(_installerProcess, downloadFilePath))
                 {
-                    _installerProcess.Start();
+                    try
+                    {
+                        _installerProcess.Start();
+                    }
+                    catch (Exception)
+                    {
+                        installerStarted = false;
+                        RaiseInstallUpdateFailed(InstallerStartFailedReason, downloadFilePath);
+                    }
                 }
                 else
                 {
@@ -85,11 +93,13 @@ namespace FenleNex.Win.SharedDependencies.UpdateController
                 }
                 else
                 {
-                    waitForExit = ShouldKillParentProcessWhenStartingInstaller;
+                    string extension = Path.GetExtension(downloadFilePath);
+                    waitForExit = !(isMacOS && DoExtensionsMatch(extension, ".pkg"))
+                        && ShouldKillParentProcessWhenStartingInstaller;
                 }
                 // On Linux the script is launched without waiting for it to finish; on other
                 // non-Windows systems the wait follows
-                // ShouldKillParentProcessWhenStartingInstaller.
+                // ShouldKillParentProcessWhenStartingInstaller, except for a macOS package.
                 installerStarted = Exec(installerScriptPath, waitForExit, downloadFilePath);
                 if (!installerStarted)
                 {

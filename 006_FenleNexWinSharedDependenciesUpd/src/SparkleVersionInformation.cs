@@ -101,6 +101,26 @@ namespace FenleNex.Win.SharedDependencies.UpdateController
         public DateTime ReleaseDate { get => _releaseDate; set => _releaseDate = value; }
 
         /// <summary>
+        /// The release date under the name the update controller uses
+        /// </summary>
+        public DateTime PublishDate { get => _releaseDate; set => _releaseDate = value; }
+
+        /// <summary>
+        /// Gets the download link of the update file
+        /// </summary>
+        public string DownloadUrl { get; set; }
+
+        /// <summary>
+        /// Gets the link of the release notes
+        /// </summary>
+        public string ReleaseNotesUrl { get; set; }
+
+        /// <summary>
+        /// Gets the version as the appcast writes it
+        /// </summary>
+        public string PublicVersion { get; set; }
+
+        /// <summary>
         /// Gets the name of the release
         /// </summary>
         public string ReleaseName { get => _releaseName; set => _releaseName = value; }

@@ -47,9 +47,12 @@ public class UpdateController : Interfaces.IUpdateController
         return _updateController;
     }
 
-    public void Initialize(ReleaseTypeEnum releaseType, Version minimumVersion, string publicKey, SecurityMode securityMode,
-        IUpdateUIFactory? updateUIFactory, Utilities.Settings.Interfaces.ISettingsProvider? settingsProvider,
-        string appcastUpdates, string appcastValidation, string? windowsWebView2UserDataFolder)
+    public static IUpdateController Instance => InitUpdateController();
+
+    public void Initialize(string applicationName, ReleaseTypeEnum releaseType, string appcastUpdates, string appcastValidation,
+        string publicKey, Version minimumVersion, Utilities.Settings.Interfaces.ISettingsProvider? settingsProvider = null,
+        IUpdateUIFactory? updateUIFactory = null, SecurityMode securityMode = SecurityMode.OnlyVerifySoftwareDownloads,
+        string? windowsWebView2UserDataFolder = null)
     {
         _releaseType = releaseType;
         _minimumVersion = minimumVersion;
@@ -66,7 +69,7 @@ public class UpdateController : Interfaces.IUpdateController
         _windowsWebView2UserDataFolder = windowsWebView2UserDataFolder;
     }
 
-    public async Task CheckForUpdatesAtUserRequest(bool resetSkipThisVersion)
+    public async Task OpenUpdateDialog(bool resetSkipThisVersion = false)
     {
         if (_updateUIFactory != null)
         {
@@ -164,7 +167,7 @@ public class UpdateController : Interfaces.IUpdateController
         allowedVersion.RollbackVersion = rollbackVersion ?? allowedVersion.RollbackVersion;
 
         // Adjusting rollback version number to consider preferred / minimum version
-        allowedVersion.RollbackVersion = allowedVersion.RollbackVersion.Version < minVersion?.Version
+        allowedVersion.RollbackVersion = allowedVersion.RollbackVersion?.Version < minVersion?.Version
             ? minVersion ?? allowedVersion.RollbackVersion
             : allowedVersion.RollbackVersion;
 
@@ -200,11 +203,18 @@ public class UpdateController : Interfaces.IUpdateController
                 .ToList();
         }
 
-        // Without releaseOnly, only newer non-release builds are returned; newer releases are
-        // excluded.
+        // Without releaseOnly, newer builds of every release type are returned.
         return versions
-            .Where(x => x.Version > currentVersion && x.ReleaseType != ReleaseTypeEnum.RELEASE)
+            .Where(x => x.Version > currentVersion)
             .ToList();
+    }
+
+    /// <summary>
+    /// The newer versions to offer: releases only, or every newer build once beta updates are enabled.
+    /// </summary>
+    public static List<SparkleVersionInformation> GetNewVersions(Version currentVersion, List<SparkleVersionInformation> versions, bool betaUpdatesEnabled)
+    {
+        return GetNewerVersions(currentVersion, !betaUpdatesEnabled, versions);
     }
 
     protected SparkleUpdater? GetSparkleUpdater(string appcastUrl, bool launchUi = true, bool stableRelease = true)
@@ -219,14 +229,17 @@ public class UpdateController : Interfaces.IUpdateController
             UIFactory = _updateUI
         };
 
-        // With this flag set, appcast data comes from a local file through
-        // LocalFileAppCastDownloader instead of over HTTP.
-        if (stableRelease) sparkclUpdater.AppCastDataDownloader = new LocalFileAppCastDownloader();
+        // With this flag set (the appcast is not reachable over HTTP), appcast data comes from a
+        // local file through LocalFileAppCastDownloader when the URL is a file, else from the copy
+        // embedded in this assembly.
+        if (stableRelease) sparkclUpdater.AppCastDataDownloader = new Uri(appcastUrl).IsFile
+            ? new LocalFileAppCastDownloader()
+            : new EmbeddedResourceAppCastDownloader();
 
         return sparkclUpdater;
     }
 
-    private async Task<List<SparkleVersionInformation>> GetVersions()
+    public async Task<List<SparkleVersionInformation>> GetVersions()
     {
         var updateVersions = await GetVersionsFromAppcast(_appcastUpdates);
         var validationVersions = await GetVersionsFromAppcast(_appcastValidation);

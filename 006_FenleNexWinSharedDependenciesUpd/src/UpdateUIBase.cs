@@ -4,10 +4,12 @@ using NetSparkleUpdater.Enums;
 using NetSparkleUpdater.Events;
 using NetSparkleUpdater.Interfaces;
 using NetSparkleUpdater.SignatureVerifiers;
+using FenleNex.Win.SharedDependencies.Utilities.Formatting;
 using FenleNex.Win.SharedDependencies.UpdateController.Interfaces;
 using FenleNex.Win.SharedDependencies.UpdateController.Types;
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
 
 namespace FenleNex.Win.SharedDependencies.UpdateController
@@ -39,6 +41,16 @@ namespace FenleNex.Win.SharedDependencies.UpdateController
         private AppCastItem _currentItem;
         public event UserRespondedToUpdate UserResponded;
         public event DownloadInstallEventHandler DownloadProcessCompleted;
+
+        /// <summary>
+        /// The version shown as the installed one is the entry assembly's, as the controller
+        /// compares it against the feeds.
+        /// </summary>
+        protected UpdateUIBase(string applicationName)
+        {
+            _applicationName = applicationName;
+            _applicationVersion = Assembly.GetEntryAssembly()?.GetName().Version;
+        }
 
         public bool ShowBanner
         {
@@ -117,6 +129,24 @@ namespace FenleNex.Win.SharedDependencies.UpdateController
         protected void OnDownloadProcessCompleted(bool shouldInstall)
         {
             DownloadProcessCompleted?.Invoke(this, new DownloadInstallEventArgs(shouldInstall));
+        }
+
+        /// <summary>
+        /// Four parts are shown when the other version differs only in its revision, so the two
+        /// can be told apart.
+        /// </summary>
+        protected string FormatVersion(Version version, Version? other)
+        {
+            bool sameBuild = other != null && version.Major == other.Major && version.Minor == other.Minor && version.Build == other.Build;
+            return VersionFormatting.FormatVersion(version, sameBuild);
+        }
+
+        /// <summary>
+        /// Forgets a skipped update, so the dialog opens again for it.
+        /// </summary>
+        public virtual void ResetSkipThisVersion()
+        {
+            Result = UpdateAvailableResult.None;
         }
 
         public abstract void ShowVersionIsSkippedByUserRequest();

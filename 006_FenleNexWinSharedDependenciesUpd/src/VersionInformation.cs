@@ -15,6 +15,17 @@ namespace FenleNex.Win.SharedDependencies.UpdateController
             set => _currentVersion = value;
         }
 
+        /// <summary>
+        /// The current version under the name the update controller uses.
+        /// </summary>
+        public Version RunningVersion
+        {
+            get => _currentVersion;
+            set => _currentVersion = value;
+        }
+
+        public bool RunningVersionAllowedToRun { get; set; }
+
         public SparkleVersionInformation RollbackVersion
         {
             get => _rollbackVersion;

@@ -15,7 +15,7 @@ namespace FenleNex.Win.SharedDependencies.UpdateController.Interfaces
         /// </summary>
         void Initialize(string applicationName, ReleaseTypeEnum releaseType, string appcastUpdates, string appcastValidation, string publicKey, Version minimumVersion, ISettingsProvider settingsProvider = null, IUpdateUIFactory updateUIFactory = null, SecurityMode securityMode = SecurityMode.OnlyVerifySoftwareDownloads, string windowsWebView2UserDataFolder = null);
 
-        Task<bool> UpdatesAvailable();
+        Task<bool> CheckForUpdateAvailable();
 
         Task OpenUpdateDialog(bool resetSkipThisVersion = false);
 
@@ -25,6 +25,6 @@ namespace FenleNex.Win.SharedDependencies.UpdateController.Interfaces
         /// updatesUntil null means no cutoff date; closedBeta lists entries allowed for a closed
         /// beta.
         /// </summary>
-        Task<VersionInformation> GetAllowedVersionInformation(VersionInformation allowedVersion, DateTime? updatesUntil, string[] closedBeta);
+        Task<VersionInformation> EvaluateVersions(VersionInformation allowedVersion, DateTime? updatesUntil, string[] closedBeta);
     }
 }

@@ -8,5 +8,7 @@ namespace FenleNex.Win.SharedDependencies.UpdateController.Types
         ALPHA = 0,
         BETA = 1,
         RELEASE = 2,
+        // Restricted builds for a closed group of users, outside the order above.
+        SUPPORT = 3,
     }
 }

@@ -12,5 +12,12 @@ namespace FenleNex.Win.SharedDependencies.UpdateController.Types
         DOWNLOADED = 4,
         NOUPDATESAVAILABLE = 5,
         OFFLINE = 6,
+        // The names the update dialog uses for the same states.
+        Checking = CHECKING,
+        UpdateAvailable = UPDATESAVAILABLE,
+        Downloading = DOWNLOADING,
+        Done = DOWNLOADED,
+        UpToDate = NOUPDATESAVAILABLE,
+        Error = OFFLINE,
     }
 }

@@ -1,0 +1,43 @@
+// Stand-in for NetSparkleUpdater's enums, with only the members the update controller (006) and
+// its WPF dialog (002) use.
+namespace NetSparkleUpdater.Enums
+{
+    /// <summary>How strictly downloads are checked against their signature.</summary>
+    public enum SecurityMode
+    {
+        /// <summary>Nothing is checked.</summary>
+        Unsafe,
+        /// <summary>Every downloaded update file must carry a valid signature; the app cast is not checked.</summary>
+        OnlyVerifySoftwareDownloads,
+    }
+
+    public enum UpdateStatus
+    {
+        UpdateAvailable,
+        UpdateNotAvailable,
+        CouldNotDetermine,
+    }
+
+    public enum UpdateAvailableResult
+    {
+        None,
+        InstallUpdate,
+        SkipUpdate,
+        RemindMeLater,
+    }
+
+    /// <summary>The callers cast the raw values 2 and 3.</summary>
+    public enum InstallUpdateFailureReason
+    {
+        InstallerFormatUnknown = 2,
+        InstallerFailedToStart = 3,
+    }
+
+    [Flags]
+    public enum LogWriterOutputMode
+    {
+        None = 0,
+        Console = 1,
+        Trace = 2,
+    }
+}
