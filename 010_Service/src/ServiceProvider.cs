@@ -39,8 +39,8 @@ namespace Service
         /// </summary>
         public ServiceState ServiceState {
             get {
-                if (ServiceHelper.IsInstalled("IxvenoService")) {
-                    if (ServiceHelper.IsRunning("IxvenoService")) {
+                if (ServiceHelper.ServiceExists("IxvenoService")) {
+                    if (ServiceHelper.IsServiceRunning("IxvenoService")) {
                         m_Logger.Debug($"'IxvenoService' started");
                         return ServiceState.STARTED;
                     } else {
@@ -86,7 +86,7 @@ namespace Service
             try {
                 string identifier = "SwapFilesOnStartup";
                 m_Logger.Debug($"Client 'IxvenoService' waiting for connection");
-                await client.WaitForConnectionAsync(identifier);
+                await client.ConnectAsync(identifier);
                 m_Logger.Debug($"Connection established with message of type: '{identifier}'");
                 // The SID is sent only after the connection succeeds, so the service can tell
                 // which user's files to swap.
@@ -115,7 +115,7 @@ namespace Service
             try {
                 string identifier = "SwapFilesOnExit";
                 m_Logger.Debug($"Client 'IxvenoService' waiting for connection");
-                client.WaitForConnection(identifier);
+                client.Connect(identifier);
                 m_Logger.Debug($"Connection established with message of type: '{identifier}'");
                 client.SendMessage<string>(GedSid());
                 bool response = client.RecieveMessage<bool>();
@@ -135,7 +135,7 @@ namespace Service
         public async Task StartServiceAsync()
         {
             try {
-                await ServiceHelper.StartAsync("IxvenoService", m_ServiceTimeout);
+                await ServiceHelper.StartServiceWithTimeout("IxvenoService", m_ServiceTimeout);
                 m_Logger.Debug($"'IxvenoService' started");
             } catch (Exception ex) {
                 m_Logger.Error($"Exception occured in StartServiceAsync. Message: {ex.Message}");

@@ -32,6 +32,12 @@ public partial class JsonSettings : ISettingsProvider, INotifyPropertyChanged
         }
     };
 
+    private JsonSettings()
+    {
+        _supportedSettings = new Dictionary<string, ISettingDefinition>();
+        _settings = new Dictionary<string, object>();
+    }
+
     /// <summary>
     /// One shared instance, created lazily under a lock so concurrent first calls get the same
     /// object.
@@ -67,6 +73,29 @@ public partial class JsonSettings : ISettingsProvider, INotifyPropertyChanged
         Load();
     }
 
+    public void Initialize(string appName) => LoadAppSettings(appName);
+
+    /// <summary>
+    /// The file sits in the app's folder under the user's application data, for example
+    /// %APPDATA%\Ixveno\Settings.json, or ~/.config/Ixveno/Settings.json off Windows.
+    /// </summary>
+    private static string GetSettingsFilePath(string appName) =>
+        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), appName, "Settings.json");
+
+    private void Load()
+    {
+        if (File.Exists(_settingsFilePath))
+        {
+            LoadSettingsFromFile(_settingsFilePath);
+        }
+    }
+
+    private void Save()
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(_settingsFilePath));
+        File.WriteAllText(_settingsFilePath, JsonSerializer.Serialize(_settings, _serializerOptions));
+    }
+
     public void AddSupportedSetting(string name, object defaultValue)
     {
         AddSupportedSetting(name, defaultValue, false, null);
@@ -74,26 +103,64 @@ public partial class JsonSettings : ISettingsProvider, INotifyPropertyChanged
 
     public void AddSupportedSetting(string name, object defaultValue, bool firePropertyChanged, string storeName)
     {
+        var definition = new SettingDefinition<object, object>(name, defaultValue)
+        {
+            FirePropertyChanged = firePropertyChanged,
+            StoreName = storeName
+        };
+
+        AddSupportedSetting(definition);
+    }
+
+    public void AddSupportedSetting<TSurface, TStored>(SettingDefinition<TSurface, TStored> definition)
+    {
         lock (_lock)
         {
-            var definition = new SettingDefinition<object, object>(name, defaultValue)
-            {
-                FirePropertyChanged = firePropertyChanged,
-                StoreName = storeName
-            };
-
             // The first registration of a name wins; later calls with the same name are ignored,
             // so the default is never replaced.
-            if (_supportedSettings.TryAdd(name, definition))
+            if (_supportedSettings.TryAdd(definition.Name, definition))
             {
                 // TryAdd keeps a value already loaded from the file, so the definition's current
                 // value reflects the stored setting rather than the default when one exists.
-                _settings.TryAdd(name, defaultValue);
-                _settings.TryGetValue(name, out object currentValue);
+                string storeName = definition.StoreName ?? definition.Name;
+                _settings.TryAdd(storeName, definition.DefaultValue);
+                _settings.TryGetValue(storeName, out object currentValue);
                 ((ISettingCurrentValue)definition).CurrentValue = currentValue;
             }
         }
     }
+
+    /// <summary>
+    /// A removed value reads as the registered default.
+    /// </summary>
+    public T GetValue<T>(string name)
+    {
+        lock (_lock)
+        {
+            var definition = _supportedSettings[name];
+            return SettingValueConverter.ConvertTo<T>(_settings.TryGetValue(definition.StoreName ?? name, out object value) ? value : definition.DefaultValue);
+        }
+    }
+
+    public void SetValue<T>(string name, T value)
+    {
+        ISettingDefinition definition;
+
+        lock (_lock)
+        {
+            definition = _supportedSettings[name];
+            _settings[definition.StoreName ?? name] = value;
+            ((ISettingCurrentValue)definition).CurrentValue = value;
+            Save();
+        }
+
+        if (definition.FirePropertyChanged)
+        {
+            OnPropertyChanged(name);
+        }
+    }
+
+    public void DeleteValue(string name) => RemoveSetting(name);
 
     public void RemoveSetting(string name)
     {

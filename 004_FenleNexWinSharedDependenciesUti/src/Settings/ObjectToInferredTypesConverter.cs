@@ -4,11 +4,50 @@ using System.Text.Json.Serialization;
 namespace FenleNex.Win.SharedDependencies.Utilities.Settings;
 
 public partial class ObjectToInferredTypesConverter : JsonConverter<object> {
-  static ObjectToInferredTypesConverter() { InitializeStateHandlers(); }
+  private delegate object Step(scoped ref int state, scoped ref int action, scoped ref int leaveTarget, System.Exception exception, scoped ref JsonTokenType tokenType, scoped ref long longValue, scoped ref JsonDocument document, scoped ref JsonElement rootElement, scoped ref object result, scoped ref Utf8JsonReader reader);
+
   /// <summary>
-  /// The entries are filled once by the static constructor before any read or write runs.
+  /// Runs the steps by their state numbers. Action 22 returns the step's value, action 21 leaves
+  /// the document block through its finally (state 11), and action 23 ends that finally at
+  /// leaveTarget.
   /// </summary>
-  private static nint[] stateHandlers;
+  public override object Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options) {
+    int state = 0, action = 0, leaveTarget = 0;
+    JsonTokenType tokenType = default;
+    long longValue = 0;
+    JsonDocument document = null;
+    JsonElement rootElement = default;
+    object result = null;
+    while (true) {
+      Step step = state switch {
+        0 => DispatchOnTokenType,
+        5 => ReturnInt64,
+        6 => ReturnDouble,
+        9 => ParseDocument,
+        10 => CloneRootElement,
+        11 => CheckDocumentForDisposal,
+        12 => DisposeDocument,
+        13 => EndFinally,
+        14 => ReturnClonedElement,
+        15 => ReturnString,
+        16 => TryReadInt64,
+        17 => ReturnTrue,
+        18 => ReturnFalse,
+        19 => ReturnNull,
+        _ => EnterDocumentBlock // 20: an object, an array or any other token
+      };
+      action = 0;
+      var value = step(ref state, ref action, ref leaveTarget, null, ref tokenType, ref longValue, ref document, ref rootElement, ref result, ref reader);
+      if (action == 22) return value;
+      if (action == 21) state = 11;
+      if (action == 23) state = leaveTarget;
+    }
+  }
+
+  public override void Write(Utf8JsonWriter writer, object value, JsonSerializerOptions options) {
+    int state = 0, action = 0, leaveTarget = 0;
+    WriteValue(ref state, ref action, ref leaveTarget, writer, value, options);
+  }
   private static object CloneRootElement(scoped ref int state, scoped ref int action, scoped ref int leaveTarget, System.Exception exception, scoped ref JsonTokenType tokenType, scoped ref long longValue, scoped ref JsonDocument document, scoped ref JsonElement rootElement, scoped ref object result, scoped ref Utf8JsonReader reader) {
     var root = document.RootElement;
     rootElement = root;

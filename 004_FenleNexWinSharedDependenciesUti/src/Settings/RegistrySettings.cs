@@ -12,9 +12,11 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Settings
     {
         private readonly RegistryKey _currentUser;
         private readonly RegistryKey _localMachine;
-        private Dictionary<string, ISettingDefinition>? _supportedSettings;
+        private Dictionary<string, ISettingDefinition>? _supportedSettings = new();
         private static RegistrySettings? _registrySettings;
         private string? _appName;
+        private string? _settingsSubKey;
+        private string? _policiesSubKey;
         public event PropertyChangedEventHandler? PropertyChanged;
 
         private RegistrySettings()
@@ -25,6 +27,8 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Settings
         public void Initialize(string appName)
         {
             _appName = appName;
+            _settingsSubKey = $@"Software\{appName}";
+            _policiesSubKey = $@"Software\Policies\{appName}";
             CreateAppNameKey();
             // Runs after CreateAppNameKey because CopyPolicyValues returns without copying when
             // the user's settings key cannot be opened.
@@ -38,8 +42,23 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Settings
         {
             AddSupportedSetting(name, value, false, null);
         }
-        private void AddSupportedSetting(string name, object value, bool firePropertyChanged = false, string? storeName = null)
+        public void AddSupportedSetting(string name, object defaultValue)
         {
+            AddSupportedSetting(name, defaultValue, false, null);
+        }
+        public void AddSupportedSetting(string name, object value, bool firePropertyChanged = false, string? storeName = null)
+        {
+            var setting = new SettingDefinition<object, object>(name, value)
+            {
+                FirePropertyChanged = firePropertyChanged,
+                StoreName = storeName
+            };
+
+            AddSupportedSetting(setting);
+        }
+        public void AddSupportedSetting<TSurface, TStored>(SettingDefinition<TSurface, TStored> setting)
+        {
+            var name = setting.Name;
             // Settings are ignored until Initialize has set the application name, so calls made
             // earlier add nothing.
             if (_appName == null)
@@ -51,12 +70,6 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Settings
             {
                 return;
             }
-
-            var setting = new SettingDefinition<object, object>(name, value)
-            {
-                FirePropertyChanged = firePropertyChanged,
-                StoreName = storeName
-            };
 
             // The machine-wide value replaces the registered default before the user's stored
             // value is read, so an HKLM entry overrides the value passed by the caller.
@@ -73,7 +86,7 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Settings
         {
             // StoreName, when set, is the registry value name; Name stays the key used for lookups
             // and change notifications.
-            SaveValueToRegistry(setting.StoreName ?? setting.Name, setting.CurrentValue);
+            SaveValueToRegistry(setting.StoreName ?? setting.Name, ((ISettingCurrentValue)setting).CurrentValue);
 
             if (setting.FirePropertyChanged)
             {
@@ -127,9 +140,8 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Settings
         public bool TryGetAs<T>(string name, out T? value)
         {
             var result = TryGetValue(name, out var valueObj);
-            // This is a direct cast, not a conversion: a stored int read as decimal throws
-            // InvalidCastException rather than returning false.
-            value = valueObj == null ? default : (T?)valueObj;
+            // Converted, not cast, so a stored DWord reads as the bool or enum it was written from.
+            value = SettingValueConverter.ConvertTo<T>(valueObj);
 
             return result;
         }
@@ -139,7 +151,7 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Settings
             {
                 if (_supportedSettings.TryGetValue(name, out var setting))
                 {
-                    value = setting.CurrentValue;
+                    value = ((ISettingCurrentValue)setting).CurrentValue;
                     return true;
                 }
                 else
@@ -161,13 +173,14 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Settings
             // is skipped and the indexer below is reached with no dictionary.
             if (!_supportedSettings?.ContainsKey(name) ?? false)
             {
-                AddSupportedSetting(name, value);
+                // Written first, so the new setting's current value is seeded from what was written.
                 SaveValueToRegistry(name, value);
+                AddSupportedSetting(name, value);
                 return;
             }
 
             // Equal values are not rewritten and raise no PropertyChanged.
-            if (Equals(_supportedSettings[name].CurrentValue, value))
+            if (Equals(((ISettingCurrentValue)_supportedSettings[name]).CurrentValue, value))
             {
                 return;
             }
@@ -175,6 +188,16 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Settings
             ((ISettingCurrentValue)_supportedSettings[name]).CurrentValue = value;
             WriteRegistryValue(_supportedSettings[name]);
         }
+        /// <summary>
+        /// A value the user has not stored reads as the default, which an HKLM value replaces.
+        /// </summary>
+        public T GetValue<T>(string name)
+        {
+            TryGetValue(name, out var value);
+            return SettingValueConverter.ConvertTo<T>(value ?? _supportedSettings[name].DefaultValue);
+        }
+        public void SetValue<T>(string name, T value) => Set(name, value);
+        public void DeleteValue(string name) => RemoveSetting(name);
         private void ApplyHklmDefault(ISettingDefinition setting)
         {
             var subKeyName = setting.StoreName ?? setting.Name;
@@ -193,8 +216,9 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Settings
             }
 
             // Without a converter the policy value is converted to the type of the registered
-            // default, for example a DWord 1 for a bool default becomes true.
-            var settingType = setting.DefaultValue.GetType();
+            // default, for example a DWord 1 for a bool default becomes true; with no default it
+            // is kept as read.
+            var settingType = setting.DefaultValue?.GetType() ?? hklmValue.GetType();
             ((ISettingDefaultValue)setting).DefaultValue = settingType.IsEnum
                 ? Enum.ToObject(settingType, hklmValue)
                 : Convert.ChangeType(hklmValue, settingType);

@@ -147,7 +147,9 @@ public static class EnabledByUserProvider
             }
             else
             {
-                // Update the existing volume with new values
+                // Update the existing volume with new values; unhooked first, or each assignment
+                // would re-enter this handler
+                existingVolume.PropertyChanged -= Volume_PropertyChanged;
                 existingVolume.Ignore = volume.Ignore;
                 existingVolume.OverwriteEnabledByStorage = volume.OverwriteEnabledByStorage;
             }

@@ -12,6 +12,12 @@ public class SettingDefinition<TSurface, TStored> : ISettingDefinition, ISetting
 
     #endregion
 
+    public SettingDefinition(string name, TSurface defaultValue)
+    {
+        _name = name;
+        _defaultValue = defaultValue;
+    }
+
     #region Public members
 
     public string Name => _name;
