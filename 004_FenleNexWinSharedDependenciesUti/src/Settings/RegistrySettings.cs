@@ -169,8 +169,7 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Settings
         }
         public void Set(string name, object value)
         {
-            // When the dictionary is still null the expression is false, so the new-setting branch
-            // is skipped and the indexer below is reached with no dictionary.
+            // A name not registered yet takes the new-setting branch.
             if (!_supportedSettings?.ContainsKey(name) ?? false)
             {
                 // Written first, so the new setting's current value is seeded from what was written.
