@@ -49,6 +49,14 @@ namespace AvidManager
         {           
         }
 
+        /// <summary>
+        /// The oldest Media Composer release that the bin locking works with.
+        /// </summary>
+        private static Version GetAvidAllowedVersionMin()
+        {
+            return new Version("18.12");
+        }
+
         public static AvidStatus AvidVersionCheck()
         {
             m_Logger.Info($"Checking Media Composer version");
