@@ -13,6 +13,7 @@ using Newtonsoft.Json.Linq;
 using FenleNex.Win.SharedDependencies.Utilities.ProcessCommunication;
 using Newtonsoft.Json;
 using System.Timers;
+using Timer = System.Timers.Timer;
 using Settings;
 using Resources.Types;
 using FenleNex.Win.SharedDependencies.LicenseController.License;
@@ -147,10 +148,6 @@ namespace CommandAutomation
 					{
 						commandText = arguments.Substring(0, arguments.IndexOf('?'));
 						parameters = HttpUtility.ParseQueryString(arguments.Substring(arguments.IndexOf('?'), arguments.Length - arguments.IndexOf('?')));
-						if (commandText == "activate-trial")
-						{
-							commandText = "activate_trial";
-						}
 					}
 
 					AddCommands(commandText, parameters);
@@ -224,13 +221,11 @@ namespace CommandAutomation
 			try
 			{
 				json = parameters.Get(JSON);
-				json = HttpUtility.UrlDecode(json);
 				return GetCommandsFromJson(json);
 			}
 			catch (Exception e)
 			{
 				m_Logger.Error($"Error adding commands from actions json: '{json}'. Error: {e.Message}");
-				m_Commands = new List<Command>();
 			}
 
 			return new List<Command>();
@@ -389,7 +384,6 @@ namespace CommandAutomation
 			{
 				Process restartProcess = new Process();
 				restartProcess.StartInfo.FileName = Environment.ProcessPath;
-				restartProcess.StartInfo.Arguments = "restart";
 				restartProcess.Start();
 
 				System.Windows.Application.Current?.Dispatcher.Invoke(new Action(System.Windows.Application.Current.Shutdown));
