@@ -154,7 +154,7 @@ namespace DriveMonitoring
                         DriveAdded?.Invoke(
                             this,
                             targetDrive.Properties["Name"].Value.ToString()!,
-                            targetDrive.Properties["VolumeName"].Value.ToString(),
+                            targetDrive.Properties["VolumeName"].Value?.ToString() ?? string.Empty,
                             (DriveType)Convert.ToInt32(targetDrive.Properties["DriveType"].Value),
                             Convert.ToInt64(targetDrive.Properties["Size"].Value),
                             Convert.ToInt64(targetDrive.Properties["FreeSpace"].Value),
@@ -189,7 +189,7 @@ namespace DriveMonitoring
                     DriveChanged?.Invoke(
                         this,
                         targetDrive.Properties["Name"].Value.ToString()!,
-                        targetDrive.Properties["VolumeName"].Value.ToString()!,
+                        targetDrive.Properties["VolumeName"].Value?.ToString() ?? string.Empty,
                         (DriveType)Convert.ToInt32(targetDrive.Properties["DriveType"].Value),
                         Convert.ToInt64(targetDrive.Properties["Size"].Value),
                         Convert.ToInt64(targetDrive.Properties["FreeSpace"].Value),

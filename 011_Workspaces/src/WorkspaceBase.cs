@@ -14,7 +14,7 @@ using System.Runtime.CompilerServices;
 
 namespace Workspaces
 {
-    public class WorkspaceBase
+    public class WorkspaceBase : INotifyPropertyChanged
     {
         private string m_Path;
         public string Id { get; internal set; }
