@@ -1,7 +1,9 @@
+using DriveLocking.Helpers;
 using DriveLocking.Interfaces;
 using DriveLocking.Items;
 using DriveMonitoring;
 using Enabled.Json;
+using FenleNex.Win.SharedDependencies.LicenseController.License;
 using log4net;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
@@ -21,6 +23,13 @@ public partial class ItemsProvider : IItemsProvider
     private readonly object _lockGetItems = new();
 
     private readonly ObservableCollection<IItem> _items;
+
+    private const string LUCIDLINK_CLI_COMMAND = "lucid3";
+    private const string LUCIDLINK_VOLUME_LABEL = "LucidLink";
+    private const string SUITE_VOLUME_LABEL = "Suite";
+
+    // The LucidLink clients allowed without update entitlement: every 3.0.x.
+    private static readonly Version LucidLinkAllowedVersionMax = new(3, 0, int.MaxValue);
 
     private ItemsProvider()
     {
@@ -125,6 +134,7 @@ public partial class ItemsProvider : IItemsProvider
 
         mappedVolume.EnabledByStorage.Workspaces.Add(newModel);
         WorkspaceManager.Instance.ConvertToDefinedByStorage(workspace);
+        workspace.IsEnabledForEveryone = !disabled;
     }
 
     public void RemoveEnabledByStorageWorkspaceModel(IWorkspace workspace)
@@ -253,7 +263,7 @@ public partial class ItemsProvider : IItemsProvider
     {
         if (WorkspaceManager.Instance.IsWorkspace(driveLetter)) return;
 
-        var removedVolume = (IVolume)_items?.FirstOrDefault(volume => volume.DriveLetter.StartsWith(driveLetter));
+        var removedVolume = _items?.OfType<IVolume>().FirstOrDefault(volume => volume.DriveLetter.StartsWith(driveLetter));
 
         if (removedVolume is null) return;
 
@@ -288,7 +298,7 @@ public partial class ItemsProvider : IItemsProvider
     {
         var workspace = e.Workspace;
 
-        if (workspace == null) return;
+        if (workspace == null || _items.OfType<ILockableWorkspace>().Any(item => item.Workspace == workspace)) return;
 
         var lockableWorkspace = new LockableWorkspace(workspace);
         _items.Add(lockableWorkspace);
@@ -339,5 +349,58 @@ public partial class ItemsProvider : IItemsProvider
         }
 
         return workspacesPathsByStorage;
+    }
+
+    /// <summary>
+    /// Adds a mounted drive to the items: a LucidLink filespace or a Suite drive by its label
+    /// (the filespace allowed by its client's version and the licence's update entitlement), else
+    /// a mapped network drive or a fixed drive; other drive types, workspace drives and drives
+    /// already listed are skipped. The workspaces the drive's storage file defines go on to
+    /// WorkspaceManager when the licence has the Pro features.
+    /// </summary>
+    private async Task ProcessDrive(string driveLetter, string volumeLabel, DriveType type, bool existingDrive)
+    {
+        // The scan names a drive "E:", its events "E:\": items keep the "E:\" form, so that paths
+        // combined with the letter start at the drive's root.
+        if (driveLetter.EndsWith(':')) driveLetter += "\\";
+
+        if (WorkspaceManager.Instance.IsWorkspace(driveLetter) ||
+            _items.Any(item => string.Equals(item.DriveLetter, driveLetter, StringComparison.OrdinalIgnoreCase))) return;
+
+        IVolume volume;
+        if (volumeLabel?.Contains(LUCIDLINK_VOLUME_LABEL, StringComparison.OrdinalIgnoreCase) == true)
+        {
+            var filespace = new LucidLinkFilespace(driveLetter, volumeLabel);
+            filespace.SetAllowed(await LucidLinkHelper.IsFilespaceAllowed(LUCIDLINK_CLI_COMMAND, driveLetter, LucidLinkAllowedVersionMax));
+            volume = filespace;
+        }
+        else if (volumeLabel?.StartsWith(SUITE_VOLUME_LABEL, StringComparison.OrdinalIgnoreCase) == true)
+        {
+            var suiteDrive = new SuiteDrive(driveLetter, volumeLabel);
+            suiteDrive.SetAllowed(true);
+            volume = suiteDrive;
+        }
+        else if (type == DriveType.Network)
+        {
+            volume = new LockableMappedNetworkDrive(driveLetter);
+        }
+        else if (type == DriveType.Fixed)
+        {
+            volume = new NonLockableFixedDrive(driveLetter);
+        }
+        else
+        {
+            return;
+        }
+
+        _items.Add(volume);
+        _logger.Info($"{(existingDrive ? "Mounted" : "New")} drive {driveLetter} added as {volume.GetType().Name}");
+
+        var proFeatures = LicenseController.Instance?.LicenseInformation?.Pro == true;
+        var workspacesPathsByStorage = GetWorkspacesPathsDefinedByStorageForDrive(volume, proFeatures);
+        if (proFeatures && workspacesPathsByStorage.Count > 0)
+        {
+            await WorkspaceManager.Instance.RefreshDefinedByStorageWorkspacesAsync(workspacesPathsByStorage, GetMappedPathsForAllDrives());
+        }
     }
 }

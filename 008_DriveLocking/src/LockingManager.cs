@@ -16,10 +16,10 @@ namespace DriveLocking
 {
     public class LockingManager : IDriveLocking
     {
+        private static readonly ILog _logger = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
         public static LockingManager Instance { get; } = new LockingManager();
         private readonly PLDRLManager _PLDRLManager = new PLDRLManager();
         private ulong _PLDRL_FeatureFlags = 0;
-        private static readonly ILog _logger = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
         private LockingManager()
         {
@@ -39,6 +39,7 @@ namespace DriveLocking
             {
                 Helpers.PortHelper.IsPortInUse(4895);
                 LockingStatus status;
+                _PLDRLManager.SetLogsCallback(LogPLDRL);
 
                 if (!SettingProvider.Instance.GetSetting("AlternativeLoadEnabled").GetValue<bool>())
                 {
@@ -58,8 +59,6 @@ namespace DriveLocking
                     _logger.Info("Alternative load is enabled");
                     status = (LockingStatus)_PLDRLManager.StartEx(pldrl_bin_path, access_helper_path, IsLockingSupported, _PLDRL_FeatureFlags);
                 }
-                
-                _PLDRLManager.SetLogsCallback(LogPLDRL);
 
                 if (CollectionHelper.In(status, LockingStatus.PLDRL_STATUS_OK, LockingStatus.PLDRL_STATUS_ALREADY_STARTED))
                 {

@@ -129,19 +129,20 @@ namespace Workspaces
             if (!entry.IsReachable)
             {
                 _logger.Warn($"Workspace {entry.Path} not found");
-                return;
             }
-
-            try
+            else
             {
-                entry.DriveLetter = GetDriveLetter(entry);
-                entry.Mount();
-                entry.IsEnabled = true;
-                _logger.Info($"Workspace {entry.Path} enabled as {entry.DriveLetter}:");
-            }
-            catch (WorkspaceException e)
-            {
-                ReportError(e);
+                try
+                {
+                    entry.DriveLetter = GetDriveLetter(entry);
+                    entry.Mount();
+                    entry.IsEnabled = true;
+                    _logger.Info($"Workspace {entry.Path} enabled as {entry.DriveLetter}:");
+                }
+                catch (WorkspaceException e)
+                {
+                    ReportError(e);
+                }
             }
             Save();
         }

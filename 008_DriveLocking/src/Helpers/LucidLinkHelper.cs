@@ -4,6 +4,8 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using FenleNex.Win.SharedDependencies.LicenseController.License;
+using CliWrap;
+using CliWrap.Buffered;
 
 
 namespace DriveLocking.Helpers
@@ -44,6 +46,7 @@ namespace DriveLocking.Helpers
 
                 var major = int.Parse(versionNumbers[0]);
                 var minor = int.Parse(versionNumbers[1]);
+                var patch = versionNumbers.Length > 2 ? int.Parse(versionNumbers[2]) : 0;
                 var build = 0;
 
                 if (parts.Length > 1)
@@ -55,11 +58,37 @@ namespace DriveLocking.Helpers
                     }
                 }
 
-                return new Version(major, minor, build);
+                return new Version(major, minor, patch, build);
             }
             catch (Exception)
             {
                 return null;
+            }
+        }
+
+        /// <summary>
+        ///     Runs the CLI with its arguments, stopped after the timeout; a failure to start, a
+        ///     timeout or a nonzero exit code gives success false.
+        /// </summary>
+        private static async Task<(bool success, int exitCode, string output)> ExecuteCommandWithTimeoutAsync(bool logOutput, string cliCommand, string arguments)
+        {
+            try
+            {
+                using var timeout = new CancellationTokenSource(_timeout);
+                var result = await Cli.Wrap(cliCommand)
+                    .WithArguments(arguments)
+                    .WithValidation(CommandResultValidation.None)
+                    .ExecuteBufferedAsync(timeout.Token);
+                if (logOutput)
+                {
+                    _logger.Debug($"{cliCommand} {arguments}: {result.StandardOutput.Trim()}");
+                }
+                return (result.ExitCode == 0, result.ExitCode, result.StandardOutput);
+            }
+            catch (Exception e)
+            {
+                _logger.Error($"Exception running {cliCommand} {arguments}. Message: {e.Message}");
+                return (false, -1, string.Empty);
             }
         }
 

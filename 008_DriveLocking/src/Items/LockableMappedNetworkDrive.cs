@@ -6,11 +6,11 @@ namespace DriveLocking.Items
 {
     public class LockableMappedNetworkDrive : VolumeAbstractBase
     {
-        public override string Mapping => NetworkPathHelper.GetNetworkPath(DriveLetter);
+        public override string Mapping => NetworkPathHelper.GetUncPath(DriveLetter.TrimEnd('\\'));
 
         public LockableMappedNetworkDrive(string driveLetter) : base(driveLetter)
         {
-            string networkpath = "\\" + NetworkPathHelper.GetNetworkPath(driveLetter).TrimStart('\\');
+            string networkpath = "\\" + NetworkPathHelper.GetUncPath(driveLetter.TrimEnd('\\')).TrimStart('\\');
             Label = System.IO.Path.GetFileName(networkpath);
             Path = networkpath;
         }
