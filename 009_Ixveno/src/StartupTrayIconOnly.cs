@@ -40,9 +40,18 @@ public class StartupTrayIconOnly(BitmapImage appLogo, ILicenseStateProcessor lic
         _trayIcon!.ContextMenu = trayMenu.GetContextMenu();
     }
 
+    protected override void OnStartupChecked()
+    {
+        if (SettingProvider.Instance.UpdatesAvailable)
+        {
+            NotificationHelper.SendNotification(SettingProvider.Instance.OSVersion, "Ixveno", Localized.StartupTrayIconOnlyNotificationTitleUpdatesAvailable, string.Empty);
+        }
+    }
+
     protected override void ProcessOnTrialActivate()
     {
-        if (LicenseController.Instance.LicenseInformation.LicenseState is LicenseState.TrialAvailable or LicenseState.TrialActive)
+        // Announced only when the trial activation was granted (TrialAvailable names the same state).
+        if (LicenseController.Instance.LicenseInformation.LicenseState is LicenseState.TrialActive && LicenseController.Instance.LicenseInformation.Error == LicenseError.None)
         {
             ProcessOnLicenseChangeAsync();
             NotificationHelper.SendNotification(SettingProvider.Instance.OSVersion, "Ixveno", Localized.StartupTrayIconOnlyNotificationTitleTrialActivated, string.Empty);

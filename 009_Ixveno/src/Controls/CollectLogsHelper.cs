@@ -27,22 +27,35 @@ namespace Ixveno.Controls
                     System.Windows.Application.Current?.Dispatcher,
                     $"{"Ixveno"} Logs - {DateTime.Now:yyyyMMdd}.zip");
 
-                if (File.Exists(savePath))
+                // Null when the user cancelled the dialog.
+                if (savePath == null)
                 {
-                    File.Delete(savePath);
+                    return;
                 }
-                using (var archive = ZipFile.Open(savePath, ZipArchiveMode.Create))
-                {
-                    AddPersistentLogsToArchive(SettingProvider.Instance.AppDataPath, archive);
-                    AddPersistentLogsToArchive(SettingProvider.Instance.ServiceDataPath, archive);
-                    AddWorkspacesConfigurationFilesToArchive(SettingProvider.Instance.AppDataPath, archive);
-                    AddSessionLogToArchive(archive);
-                }
+                SaveLogsArchive(savePath, SettingProvider.Instance.AppDataPath, SettingProvider.Instance.ServiceDataPath);
                 FileFolderHelper.ShowItemsInNativeFileBrowser(new[] { savePath });
             }
             catch (Exception e)
             {
                 _logger.Error("Exception collecting logs for support: " + e.Message);
+            }
+        }
+
+        /// <summary>
+        /// Zips the program's and the service's logs, the workspace files and this session's log.
+        /// </summary>
+        public static void SaveLogsArchive(string savePath, string appDataPath, string serviceDataPath)
+        {
+            if (File.Exists(savePath))
+            {
+                File.Delete(savePath);
+            }
+            using (var archive = ZipFile.Open(savePath, ZipArchiveMode.Create))
+            {
+                AddPersistentLogsToArchive(appDataPath, archive);
+                AddPersistentLogsToArchive(serviceDataPath, archive);
+                AddWorkspacesConfigurationFilesToArchive(appDataPath, archive);
+                AddSessionLogToArchive(appDataPath, archive);
             }
         }
 
@@ -77,12 +90,12 @@ namespace Ixveno.Controls
                 }
                 catch (Exception e)
                 {
-                    _logger.Error("Exception saving workspaces congiguration files: " + e.Message);
+                    _logger.Error("Exception saving workspaces configuration files: " + e.Message);
                 }
             }
         }
 
-        private static void AddSessionLogToArchive(ZipArchive archive)
+        private static void AddSessionLogToArchive(string logLocation, ZipArchive archive)
         {
             var memoryAppender =
                 LogManager.GetRepository().GetAppenders().Where(appender => appender.Name.Equals("MemoryAppender")).FirstOrDefault() as
@@ -93,7 +106,7 @@ namespace Ixveno.Controls
                 try
                 {
                     var sessionLogFileName = $"{"Ixveno"}_SessionLog_{DateTime.Now:yyyyMMdd}.log";
-                    var sessionLogPath = SettingProvider.Instance.AppDataPath + "\\" + sessionLogFileName;
+                    var sessionLogPath = Path.Combine(logLocation, sessionLogFileName);
 
                     var loggingEvents = memoryAppender.GetEvents();
 

@@ -53,6 +53,17 @@ public partial class RLW_Menu : UserControl, INotifyPropertyChanged
 	}
 
 	/// <summary>
+	/// The License item shows once there is a licence or a trial to show.
+	/// </summary>
+	public bool ShowMenuItemLicense => !CollectionHelper.In(LicenseController.Instance.LicenseInformation.LicenseState, LicenseState.NotActivated);
+
+	/// <summary>
+	/// The workspace items show for the licences that allow workspaces (Pro, Pro trial).
+	/// </summary>
+	public bool ShowWorkspaceMenuItems => LicenseController.Instance.LicenseInformation.Pro ||
+		CollectionHelper.In(LicenseController.Instance.LicenseInformation.LicenseState, LicenseState.ProActive, LicenseState.ProTrial);
+
+	/// <summary>
 	/// Requires bin locking to be active, and is false while the import wizard page is current, so
 	/// workspace actions are disabled during an import.
 	/// </summary>

@@ -349,7 +349,8 @@ namespace Ixveno.Dialogs
 				? (MessageBoxResult)Application.Current.Dispatcher.Invoke(new Func<int>(() =>
 					{
 						// Window.GetWindow resolves any element to the window containing it, which
-						// becomes the owner.
+						// becomes the owner. Closed with its title bar's button, the dialog gives Cancel.
+						m_Result = (int)MessageBoxResult.Cancel;
 						m_AlertDialog = new AlertDialog(
 							owner is not null 
 								? Window.GetWindow(owner)
@@ -375,6 +376,8 @@ namespace Ixveno.Dialogs
 			return Application.Current is not null
 				? Application.Current.Dispatcher.Invoke(new Func<int>(() =>
 				{
+					// Closed with its title bar's button, the dialog gives -1.
+					m_Result = -1;
 					m_AlertDialog = new AlertDialog(
 						owner is not null
 							? Window.GetWindow(owner)

@@ -1,7 +1,6 @@
 /*
  * Code-behind for the page telling users bin locking is off; construction only loads its XAML.
  */
-using Ixveno.Pages.Util;
 
 namespace Ixveno.Pages
 {

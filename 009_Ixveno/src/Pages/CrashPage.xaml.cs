@@ -1,7 +1,6 @@
 /*
  * Code-behind for the crash page; its constructor just loads the XAML-defined layout.
  */
-using Ixveno.Pages.Util;
 
 namespace Ixveno.Pages
 {

@@ -1,7 +1,6 @@
 /*
  * Code-behind for the outdated-license page; construction only loads its XAML markup.
  */
-using Ixveno.Pages.Util;
 
 namespace Ixveno.Pages
 {

@@ -1,7 +1,6 @@
 /*
  * Code-behind for the page prompting a tool upgrade; construction only loads its XAML.
  */
-using Ixveno.Pages.Util;
 
 namespace Ixveno.Pages
 {

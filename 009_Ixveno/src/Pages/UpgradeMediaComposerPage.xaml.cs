@@ -1,7 +1,6 @@
 /*
  * Code-behind for the page prompting an editing-suite upgrade; construction only loads XAML.
  */
-using Ixveno.Pages.Util;
 
 namespace Ixveno.Pages
 {

@@ -18,7 +18,9 @@ namespace Ixveno.ViewModels
         
         public bool RemoteActivation => SettingProvider.Instance.RemoteActivation;
 
-        public string Description => string.Format(Localized.IncompatibleVersionDescription, "Ixveno", LicenseController.Instance.AllowedVersion.RollbackVersion.Version.ToFriendlyString(false));
+        public string Title => string.Format(Localized.IncompatibleVersionTitle, SettingProvider.Instance.ApplicationVersion.ToFriendlyString(false));
+
+        public string Description => string.Format(Localized.IncompatibleVersionDescription, "Ixveno", SettingProvider.Instance.ApplicationVersion.ToFriendlyString(false), LicenseController.Instance.AllowedVersion.RollbackVersion.Version.ToFriendlyString(false));
 
         public string DownloadRollbackVersionButtonContent => string.Format(Localized.IncompatibleVersionDownloadRollbackVersionButton, LicenseController.Instance.AllowedVersion.RollbackVersion.Version.ToFriendlyString(false));
 

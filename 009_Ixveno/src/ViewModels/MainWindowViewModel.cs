@@ -5,13 +5,14 @@ using DriveMonitoring;
 using Ixveno.Dialogs;
 using Ixveno.Helpers;
 using Ixveno.Pages;
-using Ixveno.Services;
 using Ixveno.WorkspaceImportWizard;
 using Service;
+using Settings;
 using FenleNex.Win.SharedDependencies.LicenseController.License;
 using FenleNex.Win.SharedDependencies.LicenseController.License.Types;
 using FenleNex.Win.SharedDependencies.UIComponents.Components.Ribbon;
 using FenleNex.Win.SharedDependencies.UIComponents.Components.Ribbon.ViewModels;
+using FenleNex.Win.SharedDependencies.UpdateController.Types;
 using FenleNex.Win.SharedDependencies.Utilities.Browser;
 using FenleNex.Win.SharedDependencies.Utilities.Collection;
 using FenleNex.Win.SharedDependencies.Utilities.FileSystem;
@@ -95,11 +96,32 @@ namespace Ixveno.ViewModels
             RibbonViewModel.ButtonClicked += Ribbon_ButtonClicked;
         }
 
+        /// <summary>
+        /// The ribbon's notice: a pre-release build, a running trial and its days left, or the
+        /// count of available updates.
+        /// </summary>
+        private RibbonInfo InitializeRibbonInfo()
+        {
+            var licenseInformation = LicenseController.Instance.LicenseInformation;
+            var releaseType = SettingProvider.Instance.AppReleaseType switch
+            {
+                ReleaseTypeEnum.ALPHA => RibbonReleaseType.ALPHA,
+                ReleaseTypeEnum.BETA => RibbonReleaseType.BETA,
+                _ => RibbonReleaseType.RELEASE
+            };
+            return new RibbonInfo(SettingProvider.Instance.ApplicationVersion, releaseType)
+            {
+                Trial = licenseInformation.LicenseState == LicenseState.TrialActive,
+                NumberOfDaysLeftInTrial = licenseInformation.TrialDaysLeft,
+                NumberOfUpdates = SettingProvider.Instance.AvailableUpdatesCount
+            };
+        }
+
         private void Ribbon_ButtonClicked(RibbonState ribbonState)
         {
             switch (ribbonState)
             {
-                case RibbonState.Available:
+                case RibbonState.UPDATES:
                     WpfDialogs.ShowUpdateDialog();
                     break;
                 default:

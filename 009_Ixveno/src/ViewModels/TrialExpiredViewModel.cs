@@ -18,7 +18,7 @@ namespace Ixveno.ViewModels
         public ICommand BuyLicenseClick
         { get; set; }
 
-        string Description
+        public string Description
         {
             get
             {

@@ -5,10 +5,6 @@ using System.Windows.Automation.Provider;
 using System.Windows.Controls;
 using System.Windows.Input;
 using FenleNex.Win.SharedDependencies.LicenseController.License;
-using FenleNex.Win.SharedDependencies.W.HelpAndLicensing.CommonLicenseUIActivityTracking;
-using FenleNex.Win.SharedDependencies.Utilities.UI;
-using FenleNex.Win.SharedDependencies.Utilities.Launcher;
-using FenleNex.Win.SharedDependencies.W.HelpAndLicensing;
 
 namespace Ixveno.Views
 {
@@ -34,6 +30,7 @@ namespace Ixveno.Views
         private void TxtInput_KeyUp(object sender, KeyEventArgs e)
         {
             var isValidEmail = IsValidEmail(TrialEmailInput.Text);
+            RequestTrialButton.IsEnabled = isValidEmail;
             if ((e.Key == Key.Enter || e.Key == Key.Return) && isValidEmail)
             {
                 // Perform all of the actions required to request a trial

@@ -5,10 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Navigation;
 using FenleNex.Win.SharedDependencies.LicenseController.License;
-using FenleNex.Win.SharedDependencies.W.HelpAndLicensing.CommonLicenseUIActivityTracking;
-using FenleNex.Win.SharedDependencies.Utilities.UI;
-using FenleNex.Win.SharedDependencies.Utilities.Launcher;
-using FenleNex.Win.SharedDependencies.W.HelpAndLicensing;
 
 namespace Ixveno.Views
 {

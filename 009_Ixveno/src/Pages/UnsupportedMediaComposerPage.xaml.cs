@@ -1,0 +1,10 @@
+namespace Ixveno.Pages
+{
+    public partial class UnsupportedMediaComposerPage : BasePage
+    {
+        public UnsupportedMediaComposerPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

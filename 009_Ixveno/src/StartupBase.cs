@@ -1,0 +1,147 @@
+/*
+ * What the three modes share: the tray icon, the ixveno:// commands handed to this mode, the count
+ * of available updates, the licence check at start (with the first lease of a floating licence) and
+ * handing every licence change to the mode's licence-state processor. The subclasses say how each
+ * mode shows licence errors, trial activation, activation and deactivation.
+ */
+using AvidManager;
+using CommandAutomation;
+using H.NotifyIcon;
+using Ixveno.Dialogs;
+using Ixveno.Startup.LisenseStateProcessor;
+using log4net;
+using Resources.Types;
+using Settings;
+using FenleNex.Win.SharedDependencies.LicenseController.License;
+using FenleNex.Win.SharedDependencies.LicenseController.License.Types;
+using FenleNex.Win.SharedDependencies.Utilities.Collection;
+using System.Reflection;
+using System.Windows;
+using System.Windows.Media.Imaging;
+
+namespace Ixveno;
+
+public abstract class StartupBase(BitmapImage appLogo, ILicenseStateProcessor licenseStateProcessor) : IStartup
+{
+    private static readonly ILog m_Logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+
+    protected TaskbarIcon? _trayIcon;
+    protected AvidStatus _avidStatus;
+
+    public async Task InitializeAsync()
+    {
+        ConfigureTrayIcon();
+        ConnectCommandAutomation();
+        ConfigureMainWindow();
+
+        await CountAvailableUpdatesAsync();
+
+        LicenseController.Instance.ShowLicenseError += LicenseController_ShowLicenseError;
+        await LicenseController.Instance.CheckLicense();
+        // From here on every granted activation, lease or trial is processed as it comes, the
+        // first lease of a floating licence included.
+        LicenseController.Instance.LicenseChangedEvent += LicenseController_LicenseChangedEvent;
+        _avidStatus = AvidCheck.AvidVersionCheck();
+        await ProcessLicenseTypeAsync();
+        OnStartupChecked();
+    }
+
+    protected virtual void ConfigureTrayIcon()
+    {
+        _trayIcon = new TaskbarIcon { IconSource = appLogo, ToolTipText = "Ixveno" };
+        // false: the default puts the process into efficiency mode on Windows 11.
+        _trayIcon.ForceCreate(false);
+        Application.Current.Exit += (_, _) => _trayIcon?.Dispose();
+    }
+
+    /// <summary>
+    /// The main window of the UI mode; the other modes have none.
+    /// </summary>
+    protected virtual void ConfigureMainWindow()
+    {
+    }
+
+    /// <summary>
+    /// Hands the ixveno:// commands to this mode. Quit and restart need no delegate: without
+    /// CloseApplicationDelegate the automation shuts the application down (and starts it anew) itself.
+    /// </summary>
+    internal void ConnectCommandAutomation()
+    {
+        var automation = CommandAutomationProvider.Instance;
+        automation.CrashApplicationDelegate = CrashApplication;
+        automation.ProcessOnTrialActivateDelegate = ProcessOnTrialActivate;
+        automation.ActivateLicenseDelegate = ActivateLicenseAsync;
+        automation.DeactivateLicenseDelegate = DeactivateLicenseAsync;
+        automation.UpdateDelegate = WpfDialogs.ShowUpdateDialog;
+    }
+
+    private void CrashApplication()
+    {
+        throw new Exception("Test Crash");
+    }
+
+    private async Task CountAvailableUpdatesAsync()
+    {
+        // TODO(issue 4): the update controller's feeds and counting.
+    }
+
+    /// <summary>
+    /// Tells the mode that the licence is checked and SettingProvider.AvailableUpdatesCount holds
+    /// the count of available updates.
+    /// </summary>
+    protected virtual void OnStartupChecked()
+    {
+    }
+
+    private async Task ProcessLicenseTypeAsync()
+    {
+        var licenseType = SettingProvider.Instance.GetSetting("LicenseType").GetValue<LicenceTypeEnum>() == LicenceTypeEnum.Floating;
+        // The first time we license it is in unlicensed (2) state. After that we should note the license type
+
+        // This is the first time licensing
+        if (licenseType && LicenseController.Instance.LicenseInformation.LicenseState.In(LicenseState.NotActivated))
+        {
+            m_Logger.Debug("Unlicensed and license type is floating");
+            if (!await LicenseController.Instance.ActivateLicense())
+            {
+                // The processor shows NoActivationsLeft for SlotsInUse and the error otherwise; a
+                // granted lease raises LicenseChangedEvent, which processes the new state.
+                await ProcessOnLicenseChangeAsync();
+            }
+        }
+        // This is only relevant when application crashed and the next time it starts and we are in this state
+        else if (licenseType && LicenseController.Instance.LicenseInformation.LicenseActive)
+        {
+            m_Logger.Debug("Licensed and license type is floating: the application has crashed or license type has changed");
+            if (!LicenseController.Instance.LicenseInformation.FloatingLicense)
+            {
+                SettingProvider.Instance.GetSetting("LicenseType").DeleteValue();
+            }
+            await ProcessOnLicenseChangeAsync();
+        }
+        else if (!licenseType && LicenseController.Instance.LicenseInformation.LicenseActive)
+        {
+            m_Logger.Debug("Licensed and license type is standard");
+            await ProcessOnLicenseChangeAsync();
+        }
+        else
+        {
+            await ProcessOnLicenseChangeAsync();
+        }
+    }
+
+    protected Task ProcessOnLicenseChangeAsync()
+    {
+        return licenseStateProcessor.ProcessOnLicenseChangeAsync(_avidStatus, LicenseController.Instance.LicenseInformation);
+    }
+
+    protected abstract bool LicenseController_ShowLicenseError(object @object, string productKey);
+
+    protected abstract void LicenseController_LicenseChangedEvent(object? sender, EventArgs e);
+
+    protected abstract void ProcessOnTrialActivate();
+
+    protected abstract Task<bool> ActivateLicenseAsync(string key);
+
+    protected abstract Task<bool> DeactivateLicenseAsync();
+}
