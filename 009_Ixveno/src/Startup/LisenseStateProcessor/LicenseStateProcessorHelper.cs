@@ -44,7 +44,9 @@ public static class LicenseStateProcessorHelper
                 return ApplicationPage.ExpiredProjectLicense;
         }
 
-        if (!LicenseController.Instance.AllowedVersion.RunningVersionAllowedToRun)
+        // The licence covers the versions up to its rollback version (IncompatibleVersionDescription).
+        var rollbackVersion = LicenseController.Instance.AllowedVersion.RollbackVersion?.Version;
+        if (rollbackVersion != null && SettingProvider.Instance.ApplicationVersion > rollbackVersion)
         {
             return ApplicationPage.IncompatibleVersion;
         }
