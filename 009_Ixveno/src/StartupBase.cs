@@ -14,7 +14,10 @@ using Resources.Types;
 using Settings;
 using FenleNex.Win.SharedDependencies.LicenseController.License;
 using FenleNex.Win.SharedDependencies.LicenseController.License.Types;
+using FenleNex.Win.SharedDependencies.UpdateController;
+using FenleNex.Win.SharedDependencies.UpdateController.UI.WPF;
 using FenleNex.Win.SharedDependencies.Utilities.Collection;
+using NetSparkleUpdater.Enums;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Media.Imaging;
@@ -24,6 +27,14 @@ namespace Ixveno;
 public abstract class StartupBase(BitmapImage appLogo, ILicenseStateProcessor licenseStateProcessor) : IStartup
 {
     private static readonly ILog m_Logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+
+    /// <summary>
+    /// The program's update feeds (released versions, and the versions a licence is checked
+    /// against) and the key that signs the update files.
+    /// </summary>
+    private const string APPCAST_UPDATES = "https://updates.ixveno.example/appcast.xml";
+    private const string APPCAST_VALIDATION = "https://updates.ixveno.example/appcast-validation.xml";
+    private const string UPDATE_PUBLIC_KEY = "";
 
     protected TaskbarIcon? _trayIcon;
     protected AvidStatus _avidStatus;
@@ -82,7 +93,11 @@ public abstract class StartupBase(BitmapImage appLogo, ILicenseStateProcessor li
 
     private async Task CountAvailableUpdatesAsync()
     {
-        // TODO(issue 4): the update controller's feeds and counting.
+        UpdateController.Instance.Initialize("Ixveno", SettingProvider.Instance.AppReleaseType, APPCAST_UPDATES, APPCAST_VALIDATION, UPDATE_PUBLIC_KEY,
+            new Version(0, 0), null, new WPFUpdateUIFactory("Ixveno", UIDefines.AppLogo), SecurityMode.OnlyVerifySoftwareDownloads,
+            Path.Combine(SettingProvider.Instance.AppDataPath, "WebView2"));
+        var versions = await UpdateController.Instance.GetVersions();
+        SettingProvider.Instance.AvailableUpdatesCount = UpdateController.GetNewVersions(SettingProvider.Instance.ApplicationVersion, versions, SettingProvider.Instance.GetSetting("BetaUpdatesEnabled").GetValue<bool>()).Count;
     }
 
     /// <summary>
