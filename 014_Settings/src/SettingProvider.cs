@@ -47,7 +47,8 @@ namespace Settings
                 new PlainSetting("DebugLoggingEnabled"),
                 new PlainSetting("License"),
                 new PlainSetting("Ignored"),
-                new PlainSetting("AlertOptOut")
+                new PlainSetting("AlertOptOut"),
+                new PlainSetting("SentryDsn")
             };
         }
 
