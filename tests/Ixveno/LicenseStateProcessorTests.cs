@@ -8,30 +8,41 @@ namespace Ixveno.Tests.Ixveno;
 
 public class LicenseStateProcessorTests
 {
-    [Theory]
-    [InlineData(LicenseState.NotActivated, AvidStatus.MISSING, ApplicationPage.Unlicensed)]
-    [InlineData(LicenseState.TrialExpired, AvidStatus.VALID, ApplicationPage.Unlicensed)]
-    [InlineData(LicenseState.Expired, AvidStatus.VALID, ApplicationPage.ExpiredProjectLicense)]
-    [InlineData(LicenseState.Licensed, AvidStatus.MISSING, ApplicationPage.MissingMediaComposer)]
-    [InlineData(LicenseState.Licensed, AvidStatus.INVALID, ApplicationPage.UpdateMediaComposer)]
-    [InlineData(LicenseState.ProActive, AvidStatus.UNSUPPORTED, ApplicationPage.UnsupportedMediaComposer)]
-    [InlineData(LicenseState.Licensed, AvidStatus.VALID, ApplicationPage.BinLockingActivated)]
-    [InlineData(LicenseState.TrialActive, AvidStatus.VALID, ApplicationPage.BinLockingActivated)]
-    public void EachLicenceStateAndMediaComposerStatusHasItsPage(LicenseState state, AvidStatus avidStatus, ApplicationPage page)
+    // Enum values of the WPF assemblies cannot be theory data here (their discovery loads WPF).
+    [Fact]
+    public void EachLicenceStateAndMediaComposerStatusHasItsPage()
     {
-        var licenseInformation = new LicenseInformation { LicenseState = state };
+        var cases = new (LicenseState state, AvidStatus avidStatus, ApplicationPage page)[]
+        {
+            (LicenseState.NotActivated, AvidStatus.MISSING, ApplicationPage.Unlicensed),
+            (LicenseState.TrialExpired, AvidStatus.VALID, ApplicationPage.Unlicensed),
+            (LicenseState.Expired, AvidStatus.VALID, ApplicationPage.ExpiredProjectLicense),
+            (LicenseState.Licensed, AvidStatus.MISSING, ApplicationPage.MissingMediaComposer),
+            (LicenseState.Licensed, AvidStatus.INVALID, ApplicationPage.UpdateMediaComposer),
+            (LicenseState.ProActive, AvidStatus.UNSUPPORTED, ApplicationPage.UnsupportedMediaComposer),
+            (LicenseState.Licensed, AvidStatus.VALID, ApplicationPage.BinLockingActivated),
+            (LicenseState.TrialActive, AvidStatus.VALID, ApplicationPage.BinLockingActivated)
+        };
 
-        Assert.Equal(page, LicenseStateProcessorHelper.GetPage(avidStatus, licenseInformation));
+        foreach (var (state, avidStatus, page) in cases)
+        {
+            Assert.Equal(page, LicenseStateProcessorHelper.GetPage(avidStatus, new LicenseInformation { LicenseState = state }));
+        }
     }
 
-    [Theory]
-    [InlineData(LicenseError.SlotsInUse, ApplicationPage.NoActivationsLeft)]
-    [InlineData(LicenseError.NoInternet, ApplicationPage.LicenseError)]
-    public void ALicenceErrorComesBeforeTheState(LicenseError error, ApplicationPage page)
+    [Fact]
+    public void ALicenceErrorComesBeforeTheState()
     {
-        var licenseInformation = new LicenseInformation { LicenseState = LicenseState.Licensed, Error = error };
+        var cases = new (LicenseError error, ApplicationPage page)[]
+        {
+            (LicenseError.SlotsInUse, ApplicationPage.NoActivationsLeft),
+            (LicenseError.NoInternet, ApplicationPage.LicenseError)
+        };
 
-        Assert.Equal(page, LicenseStateProcessorHelper.GetPage(AvidStatus.VALID, licenseInformation));
+        foreach (var (error, page) in cases)
+        {
+            Assert.Equal(page, LicenseStateProcessorHelper.GetPage(AvidStatus.VALID, new LicenseInformation { LicenseState = LicenseState.Licensed, Error = error }));
+        }
     }
 
     [Fact]

@@ -138,7 +138,7 @@ public partial class RLW_Menu : UserControl, INotifyPropertyChanged
 		// Joins the friendly version, the revision in brackets and a release-type suffix. For
 		// example, if the friendly string is "2.1", the revision is 345 and the build is BETA, the
 		// result is "2.1 (345) - β".
-		string productVersion = VersionFormatting.ToFriendlyString(SettingProvider.Instance.ApplicationVersion, false) + $" ({SettingProvider.Instance.ApplicationVersion.Revision})" + (SettingProvider.Instance.AppReleaseType switch
+		string productVersion = VersionFormatting.FormatVersion(SettingProvider.Instance.ApplicationVersion, false) + $" ({SettingProvider.Instance.ApplicationVersion.Revision})" + (SettingProvider.Instance.AppReleaseType switch
 		{
 			ReleaseTypeEnum.ALPHA => " - α",
 			ReleaseTypeEnum.BETA => " - β",

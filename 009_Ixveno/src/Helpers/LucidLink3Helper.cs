@@ -5,7 +5,6 @@
 using System.Reflection;
 using Localization;
 using log4net;
-using Ixveno.Utility;
 
 namespace Ixveno.Helpers;
 

@@ -18,11 +18,11 @@ namespace Ixveno.ViewModels
         
         public bool RemoteActivation => SettingProvider.Instance.RemoteActivation;
 
-        public string Title => string.Format(Localized.IncompatibleVersionTitle, SettingProvider.Instance.ApplicationVersion.ToFriendlyString(false));
+        public string Title => string.Format(Localized.IncompatibleVersionTitle, SettingProvider.Instance.ApplicationVersion.FormatVersion(false));
 
-        public string Description => string.Format(Localized.IncompatibleVersionDescription, "Ixveno", SettingProvider.Instance.ApplicationVersion.ToFriendlyString(false), LicenseController.Instance.AllowedVersion.RollbackVersion.Version.ToFriendlyString(false));
+        public string Description => string.Format(Localized.IncompatibleVersionDescription, "Ixveno", SettingProvider.Instance.ApplicationVersion.FormatVersion(false), LicenseController.Instance.AllowedVersion.RollbackVersion.Version.FormatVersion(false));
 
-        public string DownloadRollbackVersionButtonContent => string.Format(Localized.IncompatibleVersionDownloadRollbackVersionButton, LicenseController.Instance.AllowedVersion.RollbackVersion.Version.ToFriendlyString(false));
+        public string DownloadRollbackVersionButtonContent => string.Format(Localized.IncompatibleVersionDownloadRollbackVersionButton, LicenseController.Instance.AllowedVersion.RollbackVersion.Version.FormatVersion(false));
 
         public IncompatibleVersionViewModel()
         {

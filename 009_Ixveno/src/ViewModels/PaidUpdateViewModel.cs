@@ -26,14 +26,14 @@ namespace Ixveno.ViewModels
         {
             get
             {
-                return string.Format(Localization.Localized.PaidUpdateDescription, SharedSettings.ApplicationName, LicenseInfo.Instance.AllowedVersion.LatestVersion.Version.ToFriendlyString());
+                return string.Format(Localization.Localized.PaidUpdateDescription, SharedSettings.ApplicationName, LicenseInfo.Instance.AllowedVersion.LatestVersion.Version.FormatVersion());
             }
         }
 
         public string DownloadRollbackVersionButtonContent { 
             get
             {
-               return string.Format(Localization.Localized.PaidUpdateDownloadRollbackVersionButton, LicenseInfo.Instance.AllowedVersion.RollbackVersion.Version.ToFriendlyString());
+               return string.Format(Localization.Localized.PaidUpdateDownloadRollbackVersionButton, LicenseInfo.Instance.AllowedVersion.RollbackVersion.Version.FormatVersion());
             }
         }
 

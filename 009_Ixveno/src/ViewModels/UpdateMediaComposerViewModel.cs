@@ -17,7 +17,7 @@ namespace Ixveno.ViewModels
         {
             get
             {
-                return string.Format(Localization.Localized.UpdateMediaComposerDescription, SharedSettings.ApplicationName, AvidCheck.AVID_ALLOWED_VERSION_MIN.ToFriendlyString());
+                return string.Format(Localization.Localized.UpdateMediaComposerDescription, SharedSettings.ApplicationName, AvidCheck.AVID_ALLOWED_VERSION_MIN.FormatVersion());
             }
         }
 
