@@ -6,6 +6,8 @@
  */
 using AvidManager;
 using CommandAutomation;
+using DriveLocking;
+using DriveLocking.Interfaces;
 using H.NotifyIcon;
 using Ixveno.Dialogs;
 using Ixveno.Startup.LisenseStateProcessor;
@@ -19,6 +21,8 @@ using FenleNex.Win.SharedDependencies.UpdateController.UI.WPF;
 using FenleNex.Win.SharedDependencies.Utilities.Collection;
 using NetSparkleUpdater.Enums;
 using System.Reflection;
+using Workspaces;
+using Workspaces.Interfaces;
 using System.Windows;
 using System.Windows.Media.Imaging;
 
@@ -84,6 +88,24 @@ public abstract class StartupBase(BitmapImage appLogo, ILicenseStateProcessor li
         automation.ActivateLicenseDelegate = ActivateLicenseAsync;
         automation.DeactivateLicenseDelegate = DeactivateLicenseAsync;
         automation.UpdateDelegate = WpfDialogs.ShowUpdateDialog;
+        automation.AddWorkspaceDelegate = path => WorkspaceHelpers.CreateDirectoryWorkspace(path);
+        automation.RemoveWorkspaceDelegate = path => WithWorkspace(path, WorkspaceManager.Instance.Remove);
+        automation.DisableWorkspaceDelegate = path => WithWorkspace(path, WorkspaceManager.Instance.Disable);
+    }
+
+    /// <summary>
+    /// Runs the action on the workspace of the items list whose folder is the path.
+    /// </summary>
+    private static void WithWorkspace(string path, Action<IWorkspace> action)
+    {
+        var workspace = ItemsProvider.Instance.GetItems().OfType<ILockableWorkspace>().Select(item => item.Workspace)
+            .FirstOrDefault(workspace => string.Equals(Path.TrimEndingDirectorySeparator(workspace.Path), Path.TrimEndingDirectorySeparator(path), StringComparison.OrdinalIgnoreCase));
+        if (workspace == null)
+        {
+            m_Logger.Warn($"No workspace at {path}");
+            return;
+        }
+        action(workspace);
     }
 
     private void CrashApplication()

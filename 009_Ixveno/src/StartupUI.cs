@@ -69,6 +69,7 @@ namespace Ixveno
             _trayIcon!.LeftClickCommand = OpenMainWindow;
             CommandAutomationProvider.Instance.Owner = m_MainWindow;
             CommandAutomationProvider.Instance.ActivateWindowDelegate = ActivateWindow;
+            WorkspaceManager.Instance.WorkspaceParentDriveUnmounted += Instance_WorkspaceParentDriveUnmounted;
 
             NavigationProvider.Instance.Navigate(ApplicationPage.LicenseProcessing);
 
