@@ -45,10 +45,9 @@ namespace Ixveno.ViewModels
                 return;
             }
 
-            if(await Deactivate())
-            {
-                Application.Current?.Dispatcher.Invoke(Application.Current.Shutdown);
-            }
+            // Quits also when the licence server refuses the deactivation.
+            await Deactivate();
+            Application.Current?.Dispatcher.Invoke(Application.Current.Shutdown);
         }
 
         private async Task<bool> Deactivate()
