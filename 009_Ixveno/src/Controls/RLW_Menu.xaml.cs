@@ -53,6 +53,17 @@ public partial class RLW_Menu : UserControl, INotifyPropertyChanged
 	}
 
 	/// <summary>
+	/// The License item shows once there is a licence or a trial to show.
+	/// </summary>
+	public bool ShowMenuItemLicense => !CollectionHelper.In(LicenseController.Instance.LicenseInformation.LicenseState, LicenseState.NotActivated);
+
+	/// <summary>
+	/// The workspace items show for the licences that allow workspaces (Pro, Pro trial).
+	/// </summary>
+	public bool ShowWorkspaceMenuItems => LicenseController.Instance.LicenseInformation.Pro ||
+		CollectionHelper.In(LicenseController.Instance.LicenseInformation.LicenseState, LicenseState.ProActive, LicenseState.ProTrial);
+
+	/// <summary>
 	/// Requires bin locking to be active, and is false while the import wizard page is current, so
 	/// workspace actions are disabled during an import.
 	/// </summary>
@@ -127,7 +138,7 @@ public partial class RLW_Menu : UserControl, INotifyPropertyChanged
 		// Joins the friendly version, the revision in brackets and a release-type suffix. For
 		// example, if the friendly string is "2.1", the revision is 345 and the build is BETA, the
 		// result is "2.1 (345) - β".
-		string productVersion = VersionFormatting.ToFriendlyString(SettingProvider.Instance.ApplicationVersion, false) + $" ({SettingProvider.Instance.ApplicationVersion.Revision})" + (SettingProvider.Instance.AppReleaseType switch
+		string productVersion = VersionFormatting.FormatVersion(SettingProvider.Instance.ApplicationVersion, false) + $" ({SettingProvider.Instance.ApplicationVersion.Revision})" + (SettingProvider.Instance.AppReleaseType switch
 		{
 			ReleaseTypeEnum.ALPHA => " - α",
 			ReleaseTypeEnum.BETA => " - β",
