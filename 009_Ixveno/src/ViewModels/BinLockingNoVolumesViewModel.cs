@@ -36,9 +36,10 @@ namespace Ixveno.ViewModels
 
         private void LockableItems_CollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
         {
+            // Items change on the drive monitor's and the workspaces' threads; pages are made on the UI thread.
             if (ItemsProvider.Instance.AnyLockableItems())
             {
-                NavigationProvider.Instance.Navigate(ApplicationPage.BinLockingActivated);
+                Application.Current?.Dispatcher.BeginInvoke(() => NavigationProvider.Instance.Navigate(ApplicationPage.BinLockingActivated));
             }
         }
 

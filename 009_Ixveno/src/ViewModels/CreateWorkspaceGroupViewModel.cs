@@ -46,12 +46,19 @@ namespace Ixveno.ViewModels
 
         private void Create()
         {
+            CreateGroup();
+            NavigationProvider.Instance.ClosePopup();
+        }
+
+        /// <summary>
+        /// Puts the workspace of the message in the group named.
+        /// </summary>
+        public void CreateGroup()
+        {
             if(_workspace is not null && !string.IsNullOrWhiteSpace(WorkspaceGroupName))
             {
                 ItemsProvider.Instance.SetWorkspaceGroup(_workspace, WorkspaceGroupName);
             }
-            
-            NavigationProvider.Instance.ClosePopup();
         }
 
         private void Cancel()

@@ -47,8 +47,17 @@ namespace Ixveno.ViewModels
 
         private async void Remove()
         {
+            await RemoveGroupAsync();
+            NavigationProvider.Instance.ClosePopup();
+        }
+
+        /// <summary>
+        /// Takes every workspace of the group out of it.
+        /// </summary>
+        public Task RemoveGroupAsync()
+        {
             var groupName = _currentGroupName;
-            await Task.Run(() =>
+            return Task.Run(() =>
             {
                 List<DriveLocking.Interfaces.ILockableWorkspace> workspacesWithGroup = ItemsProvider.Instance.GetItems()
                     .OfType<DriveLocking.Interfaces.ILockableWorkspace>()
@@ -61,7 +70,6 @@ namespace Ixveno.ViewModels
                     ItemsProvider.Instance.SetWorkspaceGroup(workspace.Workspace, string.Empty);
                 }
             });
-            NavigationProvider.Instance.ClosePopup();
         }
 
         private void Cancel()

@@ -55,9 +55,18 @@ namespace Ixveno.ViewModels
                 return;
             }
 
+            await RenameGroupAsync();
+            NavigationProvider.Instance.ClosePopup();
+        }
+
+        /// <summary>
+        /// Gives every workspace of the group the new name.
+        /// </summary>
+        public Task RenameGroupAsync()
+        {
             var newName = WorkspaceGroupName;
             var oldName = _currentGroupName;
-            await Task.Run(() =>
+            return Task.Run(() =>
             {
                 List<DriveLocking.Interfaces.ILockableWorkspace> workspacesWithGroup = ItemsProvider.Instance.GetItems()
                     .OfType<DriveLocking.Interfaces.ILockableWorkspace>()
@@ -70,7 +79,6 @@ namespace Ixveno.ViewModels
                     ItemsProvider.Instance.SetWorkspaceGroup(workspace.Workspace, newName);
                 }
             });
-            NavigationProvider.Instance.ClosePopup();
         }
 
         private void Cancel()

@@ -114,6 +114,8 @@ namespace Ixveno.ViewModels
                     }
 
                     // Update bindings
+                    OnPropertyChanged(nameof(WorkspacesToImport));
+                    OnPropertyChanged(nameof(AnyWorkspacesFound));
                     OnPropertyChanged(nameof(IsAllSelected));
                     OnPropertyChanged(nameof(SelectionActionText));
                     OnPropertyChanged(nameof(IsAnySelected));

@@ -1,11 +1,9 @@
 using DriveLocking;
 using DriveLocking.Interfaces;
-using DriveLocking.LockableItems.Enums;
 using DriveLocking.Items;
 using System.Windows.Media;
 using Ixveno.ViewModels.LockableItemsViewModels.BaseClasses;
 using System.Text.Json;
-using DriveMonitoring.ByteConversion;
 
 namespace Ixveno.ViewModels.LockableItemsViewModels
 {

@@ -1,8 +1,6 @@
 using CommunityToolkit.Mvvm.Input;
 using DriveLocking.Interfaces;
 using Ixveno.ViewModels.LockableItemsViewModels.Interfaces;
-using Ixveno.ViewModels.VolumesPage;
-using Ixveno.Windows;
 using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
@@ -13,6 +11,8 @@ namespace Ixveno.ViewModels.LockableItemsViewModels.BaseClasses
 {
 	public abstract class LockableVolumeViewModelAbstractBase : LockableItemViewModelAbstractBase, ILockableVolumeViewModel
 	{
+		public new IVolume Volume => (IVolume)base.Volume!;
+
 		public override string ToolTip
 		{
 			get
