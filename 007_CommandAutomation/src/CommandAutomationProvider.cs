@@ -384,6 +384,7 @@ namespace CommandAutomation
 			{
 				Process restartProcess = new Process();
 				restartProcess.StartInfo.FileName = Environment.ProcessPath;
+				restartProcess.StartInfo.Arguments = "restart";
 				restartProcess.Start();
 
 				System.Windows.Application.Current?.Dispatcher.Invoke(new Action(System.Windows.Application.Current.Shutdown));
