@@ -1,4 +1,5 @@
 using AvidManager;
+using FenleNex.Win.SharedDependencies.UpdateController;
 using Ixveno.Pages;
 using Localization;
 using FenleNex.Win.SharedDependencies.LicenseController.License;
@@ -27,6 +28,28 @@ public class LicenseStateProcessorTests
         foreach (var (state, avidStatus, page) in cases)
         {
             Assert.Equal(page, LicenseStateProcessorHelper.GetPage(avidStatus, new LicenseInformation { LicenseState = state }));
+        }
+    }
+
+    [Fact]
+    public void ARunningVersionTheFeedsDoNotAllowLeadsToTheUpdatePageOnlyWhenANewerOneIsOut()
+    {
+        var allowedVersion = FenleNex.Win.SharedDependencies.LicenseController.License.LicenseController.Instance.AllowedVersion;
+        var latestVersion = allowedVersion.LatestVersion;
+        var licensed = new LicenseInformation { LicenseState = LicenseState.Licensed };
+        try
+        {
+            allowedVersion.RunningVersionAllowedToRun = false;
+            allowedVersion.LatestVersion = new SparkleVersionInformation { Version = new Version(int.MaxValue, 0) };
+            Assert.Equal(ApplicationPage.UpdateIxveno, LicenseStateProcessorHelper.GetPage(AvidStatus.VALID, licensed));
+
+            // Offline the latest version is the running one: nothing to update to.
+            allowedVersion.LatestVersion = latestVersion;
+            Assert.Equal(ApplicationPage.BinLockingActivated, LicenseStateProcessorHelper.GetPage(AvidStatus.VALID, licensed));
+        }
+        finally
+        {
+            allowedVersion.LatestVersion = latestVersion;
         }
     }
 

@@ -25,8 +25,9 @@ public static class LicenseStateProcessorHelper
 
     /// <summary>
     /// The page for a licence and the Media Composer check, in this order: the licence error, a
-    /// state without a working licence, a running version the licence does not cover, Media
-    /// Composer missing, too old or too new, and otherwise bin locking.
+    /// state without a working licence, a running version the licence does not cover, a running
+    /// version the update feeds do not allow, Media Composer missing, too old or too new, and
+    /// otherwise bin locking.
     /// </summary>
     public static ApplicationPage GetPage(AvidStatus avidStatus, LicenseInformation licenseInformation)
     {
@@ -49,6 +50,13 @@ public static class LicenseStateProcessorHelper
         if (rollbackVersion != null && SettingProvider.Instance.ApplicationVersion > rollbackVersion)
         {
             return ApplicationPage.IncompatibleVersion;
+        }
+
+        // A running build the update feeds do not allow, with a newer one out: install another (UpdateAppDescription).
+        var allowedVersion = LicenseController.Instance.AllowedVersion;
+        if (!allowedVersion.RunningVersionAllowedToRun && allowedVersion.LatestVersion?.Version > SettingProvider.Instance.ApplicationVersion)
+        {
+            return ApplicationPage.UpdateIxveno;
         }
 
         return avidStatus switch

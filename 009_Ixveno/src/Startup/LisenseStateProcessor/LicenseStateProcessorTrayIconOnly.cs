@@ -36,6 +36,7 @@ public class LicenseStateProcessorTrayIconOnly : ILicenseStateProcessor
             ApplicationPage.Unlicensed when licenseInformation.LicenseState == LicenseState.TrialExpired => (Localized.StartupTrayIconOnlyNotificationTitleTrialExpired, string.Empty),
             ApplicationPage.ExpiredProjectLicense => (Localized.ExpiredProjectLicenseTitle, string.Empty),
             ApplicationPage.IncompatibleVersion => (string.Format(Localized.IncompatibleVersionTitle, SettingProvider.Instance.ApplicationVersion.FormatVersion(false)), string.Empty),
+            ApplicationPage.UpdateIxveno => (Localized.UpdateAppButton, Localized.UpdateAppDescription),
             ApplicationPage.MissingMediaComposer => (Localized.MissingMediaComposerTitle, string.Empty),
             ApplicationPage.UpdateMediaComposer => (Localized.StartupTrayIconOnlyNotificationTitleMediaComposerOutdated, string.Empty),
             ApplicationPage.UnsupportedMediaComposer => (Localized.StartupTrayIconOnlyNotificationTitleMediaComposerTooNew, string.Empty),
