@@ -141,6 +141,8 @@ public class UpdateController : Interfaces.IUpdateController
         }
 
         var versions = await GetVersions();
+        // No feed answered: the verdict of the last evaluation stays.
+        if (versions.Count == 0) return allowedVersion;
 
         // Determining the target version to prepare
         var latestVersion = versions

@@ -17,6 +17,7 @@ using Settings;
 using FenleNex.Win.SharedDependencies.LicenseController.License;
 using FenleNex.Win.SharedDependencies.LicenseController.License.Types;
 using FenleNex.Win.SharedDependencies.UpdateController;
+using FenleNex.Win.SharedDependencies.UpdateController.Interfaces;
 using FenleNex.Win.SharedDependencies.UpdateController.UI.WPF;
 using FenleNex.Win.SharedDependencies.Utilities.Collection;
 using NetSparkleUpdater.Enums;
@@ -79,18 +80,37 @@ public abstract class StartupBase(BitmapImage appLogo, ILicenseStateProcessor li
     /// <summary>
     /// Hands the ixveno:// commands to this mode. Quit and restart need no delegate: without
     /// CloseApplicationDelegate the automation shuts the application down (and starts it anew) itself.
+    /// Called on the UI thread: the commands of a second start come through the pipe, on a pool
+    /// thread, and the delegates below do their work on the UI thread.
     /// </summary>
     internal void ConnectCommandAutomation()
     {
         var automation = CommandAutomationProvider.Instance;
+        var uiThread = SynchronizationContext.Current;
         automation.CrashApplicationDelegate = CrashApplication;
         automation.ProcessOnTrialActivateDelegate = ProcessOnTrialActivate;
-        automation.ActivateLicenseDelegate = ActivateLicenseAsync;
-        automation.DeactivateLicenseDelegate = DeactivateLicenseAsync;
-        automation.UpdateDelegate = WpfDialogs.ShowUpdateDialog;
-        automation.AddWorkspaceDelegate = path => WorkspaceHelpers.CreateDirectoryWorkspace(path);
-        automation.RemoveWorkspaceDelegate = path => WithWorkspace(path, WorkspaceManager.Instance.Remove);
-        automation.DisableWorkspaceDelegate = path => WithWorkspace(path, WorkspaceManager.Instance.Disable);
+        automation.ActivateLicenseDelegate = key => OnUIThread(uiThread, () => ActivateLicenseAsync(key));
+        automation.DeactivateLicenseDelegate = () => OnUIThread(uiThread, DeactivateLicenseAsync);
+        automation.UpdateDelegate = () => OnUIThread(uiThread, WpfDialogs.ShowUpdateDialog);
+        automation.AddWorkspaceDelegate = path => OnUIThread(uiThread, () => WorkspaceHelpers.CreateDirectoryWorkspace(path));
+        automation.RemoveWorkspaceDelegate = path => OnUIThread(uiThread, () => WithWorkspace(path, WorkspaceManager.Instance.Remove));
+        automation.DisableWorkspaceDelegate = path => OnUIThread(uiThread, () => WithWorkspace(path, WorkspaceManager.Instance.Disable));
+    }
+
+    private static T OnUIThread<T>(SynchronizationContext? uiThread, Func<T> work)
+    {
+        if (uiThread == null)
+        {
+            return work();
+        }
+        T result = default!;
+        uiThread.Send(_ => result = work(), null);
+        return result;
+    }
+
+    private static void OnUIThread(SynchronizationContext? uiThread, Action work)
+    {
+        OnUIThread(uiThread, () => { work(); return true; });
     }
 
     /// <summary>
@@ -118,7 +138,19 @@ public abstract class StartupBase(BitmapImage appLogo, ILicenseStateProcessor li
         UpdateController.Instance.Initialize("Ixveno", SettingProvider.Instance.AppReleaseType, APPCAST_UPDATES, APPCAST_VALIDATION, UPDATE_PUBLIC_KEY,
             new Version(0, 0), null, new WPFUpdateUIFactory("Ixveno", UIDefines.AppLogo), SecurityMode.OnlyVerifySoftwareDownloads,
             Path.Combine(SettingProvider.Instance.AppDataPath, "WebView2"));
-        var versions = await UpdateController.Instance.GetVersions();
+        await CountAvailableUpdatesAsync(UpdateController.Instance);
+    }
+
+    /// <summary>
+    /// Counts the updates the feeds offer, when setting CheckForUpdatesOnStartupEnabled asks for it.
+    /// </summary>
+    internal static async Task CountAvailableUpdatesAsync(IUpdateController updateController)
+    {
+        if (!SettingProvider.Instance.GetSetting("CheckForUpdatesOnStartupEnabled").GetValue<bool>())
+        {
+            return;
+        }
+        var versions = await updateController.GetVersions();
         SettingProvider.Instance.AvailableUpdatesCount = UpdateController.GetNewVersions(SettingProvider.Instance.ApplicationVersion, versions, SettingProvider.Instance.GetSetting("BetaUpdatesEnabled").GetValue<bool>()).Count;
     }
 

@@ -6,6 +6,7 @@ using CommandAutomation;
 using Ixveno.Pages;
 using Ixveno.Tests.Settings;
 using LicenseServer;
+using Resources.Types;
 using Settings;
 using Controller = FenleNex.Win.SharedDependencies.LicenseController.License.LicenseController;
 using FenleNex.Win.SharedDependencies.LicenseController.License.Types;
@@ -45,6 +46,25 @@ public class StartupLicenceTests : IDisposable
         await Controller.Instance.CheckLicense();
 
         Assert.Equal(ApplicationPage.Unlicensed, LicenseStateProcessorHelper.GetPage(AvidStatus.VALID, Controller.Instance.LicenseInformation));
+    }
+
+    [Fact]
+    public async Task TheLicenceErrorsRetryLeasesAFloatingLicenceAndChecksAnyOther()
+    {
+        var licenseType = SettingProvider.Instance.GetSetting("LicenseType");
+        licenseType.SetValue(LicenceTypeEnum.Floating);
+        try
+        {
+            Assert.Equal(ApplicationPage.LicenseError, await LicenseStateProcessorHelper.RetryLicenseAsync());
+            Assert.Equal(LicenseError.NoLeasesLeft, Controller.Instance.LicenseInformation.Error);
+        }
+        finally
+        {
+            licenseType.DeleteValue();
+        }
+
+        Assert.Null(await LicenseStateProcessorHelper.RetryLicenseAsync());
+        Assert.Equal(LicenseError.None, Controller.Instance.LicenseInformation.Error);
     }
 
     [Fact]

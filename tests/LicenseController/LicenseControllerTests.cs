@@ -101,6 +101,10 @@ public class LicenseControllerTests : IDisposable
     {
         Assert.Equal($"http://127.0.0.1:{_port}/", Controller.Instance.LicenseServerAddress);
 
+        SettingProvider.Instance.GetSetting("License").SetValue("::1", "LocalServerAddress");
+
+        Assert.Equal($"http://[::1]:{_port}/", Controller.Instance.LicenseServerAddress);
+
         SettingProvider.Instance.GetSetting("License").DeleteValue("Type");
 
         Assert.Equal(LicenseServerClient.LICENSE_SERVER_ADDRESS, Controller.Instance.LicenseServerAddress);

@@ -97,6 +97,26 @@ public class UpdateControllerTests
         Assert.False((await controller.EvaluateVersions(null, null, Array.Empty<string>())).RunningVersionAllowedToRun);
     }
 
+    [Fact]
+    public async Task AnEvaluationWithoutTheFeedsKeepsTheLastVerdict()
+    {
+        Controller controller;
+        VersionInformation information;
+        using (var folder = new AppCastFolder())
+        {
+            folder.WriteAppCast("updates.xml",
+                ("Ixveno", Running, Y2024, "https://example.invalid/running.exe", ""),
+                ("Ixveno", Newer, Y2025, "https://example.invalid/new.exe", ""));
+            controller = Initialized(folder.HttpUrl + "updates.xml", folder.HttpUrl + "updates.xml");
+            information = await controller.EvaluateVersions(null, null, Array.Empty<string>());
+        }
+
+        information = await controller.EvaluateVersions(information, null, Array.Empty<string>());
+
+        Assert.True(information.RunningVersionAllowedToRun);
+        Assert.Equal(Newer, information.LatestVersion.Version);
+    }
+
     [Theory]
     [InlineData(true, "valid download")]
     [InlineData(false, "invalid download")]

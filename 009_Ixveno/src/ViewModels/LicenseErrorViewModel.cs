@@ -3,13 +3,12 @@ using System.Windows.Input;
 using CommunityToolkit.Mvvm.Input;
 using Ixveno.Helpers;
 using Ixveno.Pages;
-using FenleNex.Win.SharedDependencies.LicenseController.License;
 
 namespace Ixveno.ViewModels
 {
     /// <summary>
-    /// The last licence error's title and text; trying again checks the licence anew, whose
-    /// processing shows the page for the outcome.
+    /// The last licence error's title and text; trying again takes the start's licence step anew
+    /// (a lease for a floating licence, else a check), whose processing shows the page for the outcome.
     /// </summary>
     public class LicenseErrorViewModel : ViewModelBase
     {
@@ -30,7 +29,10 @@ namespace Ixveno.ViewModels
         private async void TryConnecting()
         {
             NavigationProvider.Instance.Navigate(ApplicationPage.LicenseProcessing);
-            await LicenseController.Instance.CheckLicense();
+            if (await LicenseStateProcessorHelper.RetryLicenseAsync() is ApplicationPage page)
+            {
+                NavigationProvider.Instance.Navigate(page);
+            }
         }
 
         private void Quit()

@@ -53,10 +53,11 @@ namespace FenleNex.Win.SharedDependencies.LicenseController.License
         public LicenseActivationMode LicenseActivationMode => SettingProvider.Instance.GetSetting("License").GetValue<LicenseActivationMode>("Type");
 
         /// <summary>
-        /// The licensing address, or the self-hosted licence server that setting License names.
+        /// The licensing address, or the self-hosted licence server that setting License names (an IPv6
+        /// address in brackets).
         /// </summary>
         public string LicenseServerAddress => LicenseActivationMode == LicenseActivationMode.SelfHostedLicenseServer
-            ? $"http://{SettingProvider.Instance.GetSetting("License").GetValue<string>("LocalServerAddress")}:{SettingProvider.Instance.GetSetting("License").GetValue<ushort>("LocalServerPort")}/"
+            ? new UriBuilder(Uri.UriSchemeHttp, SettingProvider.Instance.GetSetting("License").GetValue<string>("LocalServerAddress"), SettingProvider.Instance.GetSetting("License").GetValue<ushort>("LocalServerPort")).Uri.ToString()
             : LicenseServerClient.LICENSE_SERVER_ADDRESS;
 
         private LicenseController()

@@ -11,6 +11,7 @@ using DriveMonitoring;
 using Ixveno.Helpers;
 using Ixveno.Pages;
 using Localization;
+using Resources.Types;
 using log4net;
 using Settings;
 using FenleNex.Win.SharedDependencies.LicenseController.License;
@@ -158,6 +159,22 @@ public static class LicenseStateProcessorHelper
         DriveMonitor.Instance.Stop();
         ItemsProvider.Instance.Clear();
         SettingProvider.Instance.IsBinLockingActivated = false;
+    }
+
+    /// <summary>
+    /// The start's licence step again, for the LicenseError page's retry: leases a floating licence
+    /// that is not activated, else checks the licence. A check and a granted lease raise
+    /// LicenseChangedEvent, whose processing shows the outcome; a refused lease gives its error's page.
+    /// </summary>
+    public static async Task<ApplicationPage?> RetryLicenseAsync()
+    {
+        if (SettingProvider.Instance.GetSetting("LicenseType").GetValue<LicenceTypeEnum>() == LicenceTypeEnum.Floating
+            && LicenseController.Instance.LicenseInformation.LicenseState == LicenseState.NotActivated)
+        {
+            return await LicenseController.Instance.ActivateLicense() ? null : GetErrorPage(LicenseController.Instance.LicenseInformation.Error);
+        }
+        await LicenseController.Instance.CheckLicense();
+        return null;
     }
 
     /// <summary>
