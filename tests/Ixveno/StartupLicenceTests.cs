@@ -1,5 +1,4 @@
 using System.Net;
-using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using AvidManager;
 using CommandAutomation;
@@ -24,10 +23,7 @@ public class StartupLicenceTests : IDisposable
 
     public StartupLicenceTests()
     {
-        var freePort = new TcpListener(IPAddress.Loopback, 0);
-        freePort.Start();
-        int port = ((IPEndPoint)freePort.LocalEndpoint).Port;
-        freePort.Stop();
+        int port = Loopback.FreePort();
         _server = RefusingLicenseServer.Start(port);
         var license = SettingProvider.Instance.GetSetting("License");
         license.SetValue(LicenseActivationMode.SelfHostedLicenseServer, "Type");

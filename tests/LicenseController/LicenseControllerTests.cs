@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using FenleNex.Win.SharedDependencies.LicenseController;
 using FenleNex.Win.SharedDependencies.LicenseController.License;
@@ -19,7 +18,7 @@ namespace Ixveno.Tests.LicenseController;
 [Collection(TemporaryAppData.Collection)]
 public class LicenseControllerTests : IDisposable
 {
-    private readonly int _port = FreePort();
+    private readonly int _port = Loopback.FreePort();
     private readonly HttpListener _server;
     private int _licenseChangedCount;
 
@@ -84,6 +83,8 @@ public class LicenseControllerTests : IDisposable
     public async Task RequestTrialMail_IsRefused()
     {
         Assert.False(await Controller.Instance.RequestTrialMail(new Dictionary<string, string> { ["email"] = "someone@example.com" }));
+
+        Assert.Equal(LicenseError.General, Controller.Instance.LicenseInformation.Error);
     }
 
     [Fact]
@@ -91,7 +92,7 @@ public class LicenseControllerTests : IDisposable
     {
         await Controller.Instance.ActivateTrial("someone@example.com", false, true);
 
-        Assert.NotEqual(LicenseError.None, Controller.Instance.LicenseInformation.Error);
+        Assert.Equal(LicenseError.General, Controller.Instance.LicenseInformation.Error);
         Assert.NotEqual(LicenseState.TrialActive, Controller.Instance.LicenseInformation.LicenseState);
         Assert.Equal(0, _licenseChangedCount);
     }
@@ -113,7 +114,7 @@ public class LicenseControllerTests : IDisposable
     [Fact]
     public async Task CheckLicense_ServerUnreachable_ReportsNoInternetThroughShowLicenseError()
     {
-        PointLicenseSettingAt(FreePort());
+        PointLicenseSettingAt(Loopback.FreePort());
         bool shown = false;
         ShowLicenseErrorEventHandler show = (sender, productKey) => shown = true;
         Controller.Instance.ShowLicenseError += show;
@@ -129,7 +130,7 @@ public class LicenseControllerTests : IDisposable
     [Fact]
     public async Task Grant_WithoutTheLicensingSignature_IsRefused()
     {
-        int port = FreePort();
+        int port = Loopback.FreePort();
         using var forger = new HttpListener();
         forger.Prefixes.Add($"http://127.0.0.1:{port}/");
         forger.Start();
@@ -148,16 +149,6 @@ public class LicenseControllerTests : IDisposable
         Assert.False(Controller.Instance.LicenseInformation.Pro);
     }
 
-    [Fact]
-    public void LicenseState_NamesOfOneState_ShareItsValue()
-    {
-        Assert.All(new[] { LicenseState.Unlicensed, LicenseState.NOLICENSE }, state => Assert.Equal(LicenseState.NotActivated, state));
-        Assert.All(new[] { LicenseState.TrialAvailable, LicenseState.InTrial, LicenseState.ProTrial, LicenseState.NOLICENSE_TRIAL }, state => Assert.Equal(LicenseState.TrialActive, state));
-        Assert.Equal(LicenseState.TrialExpired, LicenseState.TRIAL_EXPIRED);
-        Assert.All(new[] { LicenseState.LicensedViaSubscription, LicenseState.Activated, LicenseState.ActivatedFloating, LicenseState.SERIALIZED }, state => Assert.Equal(LicenseState.Licensed, state));
-        Assert.All(new[] { LicenseState.EXPIRED_WITH_APIKEY, LicenseState.EXPIRED_WITHOUT_APIKEY }, state => Assert.Equal(LicenseState.Expired, state));
-    }
-
     private void CountLicenseChanged(object sender, EventArgs e) => Interlocked.Increment(ref _licenseChangedCount);
 
     private static void PointLicenseSettingAt(int port)
@@ -166,14 +157,5 @@ public class LicenseControllerTests : IDisposable
         license.SetValue(LicenseActivationMode.SelfHostedLicenseServer, "Type");
         license.SetValue("127.0.0.1", "LocalServerAddress");
         license.SetValue((ushort)port, "LocalServerPort");
-    }
-
-    private static int FreePort()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
     }
 }

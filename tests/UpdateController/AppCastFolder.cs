@@ -1,5 +1,4 @@
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Security.Cryptography;
 using FenleNex.Win.SharedDependencies.UpdateController;
@@ -29,7 +28,7 @@ public sealed class AppCastFolder : IDisposable
     public AppCastFolder()
     {
         Directory.CreateDirectory(Folder);
-        HttpUrl = $"http://127.0.0.1:{FreePort()}/";
+        HttpUrl = $"http://127.0.0.1:{Loopback.FreePort()}/";
         _listener.Prefixes.Add(HttpUrl);
         _listener.Start();
         _ = Task.Run(Serve);
@@ -38,15 +37,6 @@ public sealed class AppCastFolder : IDisposable
     public string Folder { get; } = Path.Combine(Path.GetTempPath(), "appcasts-" + Guid.NewGuid());
     public string HttpUrl { get; }
     public string FileUrl(string name) => new Uri(Path.Combine(Folder, name)).AbsoluteUri;
-
-    public static int FreePort()
-    {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        return port;
-    }
 
     /// <summary>Writes an update file and returns its signature, or a signature of other bytes.</summary>
     public string WriteUpdateFile(string name, bool goodSignature)

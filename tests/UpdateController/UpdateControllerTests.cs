@@ -89,7 +89,7 @@ public class UpdateControllerTests
     [Fact]
     public async Task UnreachableFeedsGiveNoVersionsAndNoPermissionToRun()
     {
-        string nowhere = $"http://127.0.0.1:{FreePort()}/appcast.xml";
+        string nowhere = $"http://127.0.0.1:{Loopback.FreePort()}/appcast.xml";
         var controller = Initialized(nowhere, nowhere);
 
         Assert.Empty(await controller.GetVersions());

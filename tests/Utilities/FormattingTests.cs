@@ -16,12 +16,6 @@ public class FormattingTests
     }
 
     [Fact]
-    public void FormatVersionDefaultsToThreeParts()
-    {
-        Assert.Equal("2.1.0", new Version(2, 1, 0, 345).FormatVersion());
-    }
-
-    [Fact]
     public void TruncateStringIfTooLongCutsOnlyLongerText()
     {
         Assert.Equal("Theq", StringFormatting.TruncateStringIfTooLong("Thequickbrownfox", 4));

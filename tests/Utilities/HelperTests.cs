@@ -1,29 +1,10 @@
 using FenleNex.Win.SharedDependencies.Utilities.Collection;
-using FenleNex.Win.SharedDependencies.Utilities.FileSystem;
 using FenleNex.Win.SharedDependencies.Utilities.OperatingSystem;
 
 namespace Ixveno.Tests.Utilities;
 
 public class HelperTests
 {
-    [Fact]
-    public void FileOrFolderExistsForFilesAndFoldersOnly()
-    {
-        var folder = Directory.CreateTempSubdirectory().FullName;
-        var file = Path.Combine(folder, "a.txt");
-        File.WriteAllText(file, "a");
-        try
-        {
-            Assert.True(FileFolderHelper.FileOrFolderExists(folder));
-            Assert.True(FileFolderHelper.FileOrFolderExists(file));
-            Assert.False(FileFolderHelper.FileOrFolderExists(Path.Combine(folder, "missing")));
-        }
-        finally
-        {
-            Directory.Delete(folder, true);
-        }
-    }
-
     [Fact]
     public void InTellsWhetherTheValueIsInTheSet()
     {

@@ -1,5 +1,4 @@
 using System.Net;
-using System.Net.Sockets;
 using FenleNex.Win.SharedDependencies.Utilities.MailService;
 using Newtonsoft.Json.Linq;
 
@@ -10,7 +9,7 @@ public class MailServiceTests
     [Fact]
     public async Task SendEmailPostsTheMessageToTheServerAddress()
     {
-        var port = FreePort();
+        var port = Loopback.FreePort();
         using var listener = new HttpListener();
         listener.Prefixes.Add($"http://127.0.0.1:{port}/");
         listener.Start();
@@ -41,14 +40,5 @@ public class MailServiceTests
         Assert.Equal("Subject", (string)body["subject"]);
         Assert.Equal("Body", (string)body["text"]);
         Assert.Equal(Convert.ToBase64String("log"u8.ToArray()), (string)body["attachments"]![0]!["content"]);
-    }
-
-    private static int FreePort()
-    {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        return port;
     }
 }

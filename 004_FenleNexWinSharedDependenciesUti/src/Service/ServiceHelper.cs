@@ -23,13 +23,13 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Service
                 using var service = new ServiceController(name);
 
                 service.Stop();
-                var startTime = System.DateTime.UtcNow;
+                var startTime = DateTime.UtcNow;
 
                 while (service.Status != ServiceControllerStatus.Stopped)
                 {
                     // The timeout is in milliseconds; when it passes, the loop just exits and the
                     // task completes normally, so callers cannot tell a stop from a timeout.
-                    if ((System.DateTime.UtcNow - startTime) > TimeSpan.FromMilliseconds(timeout))
+                    if ((DateTime.UtcNow - startTime) > TimeSpan.FromMilliseconds(timeout))
                         break;
 
                     await Task.Delay(250); // Only for delaying purpose
@@ -47,12 +47,12 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Service
                 using var service = new ServiceController(name);
 
                 service.Start();
-                var startTime = System.DateTime.UtcNow;
+                var startTime = DateTime.UtcNow;
 
                 while (service.Status != ServiceControllerStatus.Running)
                 {
                     // Same rule as the stop wait: an expired timeout ends the wait quietly.
-                    if ((System.DateTime.UtcNow - startTime) > TimeSpan.FromMilliseconds(timeout))
+                    if ((DateTime.UtcNow - startTime) > TimeSpan.FromMilliseconds(timeout))
                         break;
 
                     await Task.Delay(500); // Only for delaying purpose

@@ -47,7 +47,7 @@ internal sealed class DefaultLucidLinkMacEvidence : ILucidLinkOsEvidence
     /// </summary>
     public LucidLinkOsEvidence? GetNetworkVolumeState(string path)
     {
-        if (!System.OperatingSystem.IsMacOS())
+        if (!OperatingSystem.IsMacOS())
             return null;
 
         if (!TryGetMount(path, out var mountPath, out _, out _))

@@ -14,9 +14,9 @@ internal sealed class DefaultLucidLinkOsEvidence : ILucidLinkOsEvidence
     {
         // Only the current platform's check runs; on Windows a miss falls through to the macOS
         // test, which is false there.
-        if (System.OperatingSystem.IsWindows() && _windowsEvidence.TryGetEvidence(planPath, out evidence!))
+        if (OperatingSystem.IsWindows() && _windowsEvidence.TryGetEvidence(planPath, out evidence!))
             return true;
-        if (System.OperatingSystem.IsMacOS() && _macEvidence.TryGetEvidence(planPath, out evidence!))
+        if (OperatingSystem.IsMacOS() && _macEvidence.TryGetEvidence(planPath, out evidence!))
             return true;
         // On failure callers get empty strings, so they must test the return value, not the
         // confidence, which still reads Confirmed.

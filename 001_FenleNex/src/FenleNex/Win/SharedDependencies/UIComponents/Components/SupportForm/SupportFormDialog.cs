@@ -19,7 +19,7 @@ public class SupportFormDialog
 
         dialogService.RegisterDialog<SupportFormView, SupportFormViewModel>();
 
-        // True when the request was sent; null when the form was cancelled or closed.
+        // Stays null unless the result callback has run by the time ShowDialog returns.
         object dialogResult = null;
         dialogService.ShowDialog<SupportFormViewModel>((result) =>
         {

@@ -274,39 +274,60 @@ public class LogViewerViewModel : INotifyPropertyChanged, IDisposable
                         return;
                     }
                     
-                    // If this is the initial load, reset the position
-                    if (initialUpdate)
+                    // FileShare.ReadWrite lets the open succeed while the writing process still
+                    // holds the file open for writing.
+                    using (var fileStream = new FileStream(_logFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                     {
-                        _lastFilePosition = 0;
-                    }
-
-                    var newLines = LogFileReader.ReadNewLines(_logFilePath, ref _lastFilePosition);
-
-                    // Only update UI if we have new lines
-                    if (newLines.Count > 0)
-                    {
-                        // Collection changes must happen on the UI thread; this is queued
-                        // at Background priority and can run after the lock is released.
-                        // newLines is a fresh list on each read, so nothing else changes
-                        // it.
-                        Application.Current.Dispatcher.BeginInvoke(() =>
+                        // If this is the initial load, reset the position
+                        if (initialUpdate)
                         {
-                            // Append new lines efficiently using AddRange
-                            LogTextList.AddRange(newLines);
+                            _lastFilePosition = 0;
+                        }
 
-                            // Trim the log if it exceeds the maximum number of lines
-                            if (LogTextList.Count > _maxLogLines)
+                        // Seek to where we left off
+                        fileStream.Seek(_lastFilePosition, SeekOrigin.Begin);
+                        
+                        using (var reader = new StreamReader(fileStream, Encoding.UTF8, true, 8192))
+                        {
+                            var newLines = new List<string>();
+                            string? line;
+                            
+                            // Read all new lines
+                            while ((line = reader.ReadLine()) != null)
                             {
-                                // Example: with a limit of 50000 and a tail of 25000, a
-                                // count of 50010 gives removeCount 25010, leaving the
-                                // newest 25000 lines.
-                                int removeCount = LogTextList.Count - _tailLines;
-                                LogTextList.RemoveRange(0, removeCount);
+                                newLines.Add(line);
                             }
+                            
+                            // Update the last file position
+                            _lastFilePosition = fileStream.Position;
+
+                            // Only update UI if we have new lines
+                            if (newLines.Count > 0)
+                            {
+                                // Collection changes must happen on the UI thread; this is queued
+                                // at Background priority and can run after the lock is released.
+                                // newLines is a fresh list on each read, so nothing else changes
+                                // it.
+                                Application.Current.Dispatcher.BeginInvoke(() =>
+                                {
+                                    // Append new lines efficiently using AddRange
+                                    LogTextList.AddRange(newLines);
+
+                                    // Trim the log if it exceeds the maximum number of lines
+                                    if (LogTextList.Count > _maxLogLines)
+                                    {
+                                        // Example: with a limit of 50000 and a tail of 25000, a
+                                        // count of 50010 gives removeCount 25010, leaving the
+                                        // newest 25000 lines.
+                                        int removeCount = LogTextList.Count - _tailLines;
+                                        LogTextList.RemoveRange(0, removeCount);
+                                    }
                                     
-                            // Update the visible text
-                            UpdateLogTextFromList();
-                        }, DispatcherPriority.Background);
+                                    // Update the visible text
+                                    UpdateLogTextFromList();
+                                }, DispatcherPriority.Background);
+                            }
+                        }
                     }
                 }
                 catch (FileNotFoundException)
@@ -371,52 +392,6 @@ public class LogViewerViewModel : INotifyPropertyChanged, IDisposable
     }
 
     #endregion
-}
-
-/// <summary>
-/// Reads the whole lines that a log file gained since a byte offset.
-/// </summary>
-public static class LogFileReader
-{
-    /// <summary>
-    /// Returns the lines from position up to the last line end and moves position past it, so a
-    /// line still being written is read once it is complete. A file now shorter than position was
-    /// rotated or truncated, and is read again from its start.
-    /// </summary>
-    public static List<string> ReadNewLines(string path, ref long position)
-    {
-        // FileShare.ReadWrite lets the open succeed while the writing process still holds the
-        // file open for writing.
-        using (var fileStream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-        {
-            if (position > fileStream.Length)
-            {
-                position = 0;
-            }
-
-            // Seek to where we left off
-            fileStream.Seek(position, SeekOrigin.Begin);
-            var bytes = new byte[fileStream.Length - position];
-            fileStream.ReadExactly(bytes);
-            int complete = Array.LastIndexOf(bytes, (byte)'\n') + 1;
-
-            using (var reader = new StreamReader(new MemoryStream(bytes, 0, complete), Encoding.UTF8, true, 8192))
-            {
-                var newLines = new List<string>();
-                string? line;
-
-                // Read all new lines
-                while ((line = reader.ReadLine()) != null)
-                {
-                    newLines.Add(line);
-                }
-
-                // Update the last file position
-                position += complete;
-                return newLines;
-            }
-        }
-    }
 }
 
 /// <summary>
