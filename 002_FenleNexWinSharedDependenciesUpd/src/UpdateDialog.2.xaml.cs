@@ -364,28 +364,27 @@ namespace FenleNex.Win.SharedDependencies.UpdateController.UI.WPF
 
         /// <summary>
         /// The first branch opens the main dialog only once, only while checking or offering an
-        /// update, and only before the user has answered. It opens with the check panel;
-        /// SetLatestUpdate is what switches to the update panel. For example, a second Show while
-        /// Checking finds _visible set and does nothing.
+        /// update, and only before the user has answered. It opens with the check panel unless
+        /// SetLatestUpdate has already switched to the update panel. For example, a second Show
+        /// while Checking finds _visible set and does nothing. The window properties are set on
+        /// the dispatcher, since Show may come from another thread.
         /// </summary>
         private void ShowUpdateDialog()
         {
             if (!_visible && CollectionHelper.In(CurrentUpdateState, new[] { FenleNex.Win.SharedDependencies.UpdateController.Types.UpdateState.Checking, FenleNex.Win.SharedDependencies.UpdateController.Types.UpdateState.UpdateAvailable }) && Result == UpdateAvailableResult.None)
             {
-                CheckUpdatesVisibility = Visibility.Visible;
-                UpdatesAvailableVisibility = Visibility.Collapsed;
+                bool updateShown = UpdatesAvailableVisibility == Visibility.Visible;
+                CheckUpdatesVisibility = updateShown ? Visibility.Collapsed : Visibility.Visible;
+                UpdatesAvailableVisibility = updateShown ? Visibility.Visible : Visibility.Collapsed;
                 _visible = true;
-                _updateDialog.Topmost = true;
-                _dispatcher.Invoke(() => { _updateDialog.Show(); });
+                _dispatcher.Invoke(() => { _updateDialog.Topmost = true; _updateDialog.Show(); });
             }
             else if(CurrentUpdateState == FenleNex.Win.SharedDependencies.UpdateController.Types.UpdateState.UpToDate)
             {
                 // The up-to-date window gets this object as its DataContext before it is shown, so
                 // its bindings and OK button work.
-                _upToDateDialog.DataContext = this;
                 _visible = true;
-                _upToDateDialog.Topmost = true;
-                _dispatcher.Invoke(() => { _upToDateDialog.Show(); });
+                _dispatcher.Invoke(() => { _upToDateDialog.DataContext = this; _upToDateDialog.Topmost = true; _upToDateDialog.Show(); });
             }
         }
 

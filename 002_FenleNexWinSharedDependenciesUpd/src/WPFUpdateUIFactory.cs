@@ -40,8 +40,8 @@ namespace FenleNex.Win.SharedDependencies.UpdateController.UI.WPF
 
         public async Task InvokeOnUIThreadAsync(Func<Task> action)
         {
-            // Queues the action on the captured UI dispatcher.
-            await _dispatcher.BeginInvoke(action);
+            // Queues the action on the captured UI dispatcher and waits for the task it returns.
+            await await _dispatcher.InvokeAsync(action);
         }
         #endregion Public methods
     }

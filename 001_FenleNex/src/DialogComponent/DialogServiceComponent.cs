@@ -21,7 +21,8 @@ namespace DialogComponent
     {
         /// <summary>
         /// Written by view models through DialogCallbackResult and read by close handlers; it is
-        /// never cleared, so a callback gets the last value set by any dialog of this instance.
+        /// cleared when a dialog with a callback is shown, so a callback gets only what its own
+        /// dialog set, or null.
         /// </summary>
         private object _callbackResult;
         private DialogWindow _dialog;
@@ -34,7 +35,7 @@ namespace DialogComponent
         private static Dictionary<Type, Type> _mappings = new Dictionary<Type, Type>();
         /// <summary>
         /// Holds ready-made view models that are reused on every show instead of constructing a new
-        /// one.
+        /// one; their owner disposes them, not a closing window.
         /// </summary>
         private static Dictionary<Type, object> _singletonMappings = new Dictionary<Type, object>();
 
@@ -103,6 +104,7 @@ namespace DialogComponent
 
             if (callback != null)
             {
+                _callbackResult = null;
                 // Declared before assignment so the lambda can unsubscribe itself after the single
                 // Closed event.
                 EventHandler closeEventHandler = null;
@@ -116,10 +118,10 @@ namespace DialogComponent
             else
             {
                 // The view model is disposed on close only in this branch, when no callback was
-                // given.
+                // given, and only when it is not a registered singleton.
                 _dialog.Closed += (s, e) =>
                 {
-                    if(contentVM is IDisposable)
+                    if(contentVM is IDisposable && !_singletonMappings.ContainsKey(typeof(TViewModel)))
                         ((IDisposable)contentVM).Dispose();
                 };
             }
@@ -170,6 +172,7 @@ namespace DialogComponent
                 _dialog.WindowStartupLocation = WindowStartupLocation.CenterScreen;
             }
             
+            _callbackResult = null;
             EventHandler closeEventHandler = null;
             closeEventHandler = (s, e) =>
             {
@@ -181,8 +184,8 @@ namespace DialogComponent
             _dialog.ShowDialog();
         }
         /// <summary>
-        /// Modeless variant that keeps its window in _window and disposes the view model on close;
-        /// with an owner it is owned and starts centred on it.
+        /// Modeless variant that keeps its window in _window and disposes the view model on close
+        /// unless it is a registered singleton; with an owner it is owned and starts centred on it.
         /// </summary>
         public void ShowWindow<TViewModel>(string dialogTitle, BitmapImage dialogIcon, Window owner, params object[] args)
         {
@@ -217,7 +220,7 @@ namespace DialogComponent
 
             _window.Closed += (s, e) =>
             {
-                if (contentVM is IDisposable)
+                if (contentVM is IDisposable && !_singletonMappings.ContainsKey(typeof(TViewModel)))
                     ((IDisposable)contentVM).Dispose();
             };
             _window.Show();

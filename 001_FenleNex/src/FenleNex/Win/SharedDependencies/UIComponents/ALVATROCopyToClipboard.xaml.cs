@@ -45,7 +45,7 @@ namespace FenleNex.Win.SharedDependencies.UIComponents
                 catch
                 {
                     CopyTries--;
-                    new ManualResetEvent(false).WaitOne(100); //Sleeps for 100ms
+                    Thread.Sleep(100); //Sleeps for 100ms
                     continue;
                 }
                 break;

@@ -388,7 +388,9 @@ namespace FenleNex.Win.SharedDependencies.UIComponents
                     }
                     catch (Exception)
                     {
-                        // Handle any other exceptions silently to prevent app crashes
+                        // Handle any other exceptions silently to prevent app crashes, but still
+                        // close the dialog as the timeout asks
+                        this.Close();
                     }
                 }, System.Windows.Threading.DispatcherPriority.Background);
             }

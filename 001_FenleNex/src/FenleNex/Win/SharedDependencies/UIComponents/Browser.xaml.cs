@@ -22,13 +22,13 @@ public partial class Browser : UserControl
 {
     public static readonly DependencyProperty SpinnerColorProperty = DependencyProperty.Register(
         nameof(SpinnerColor),
-        typeof(Brush),
+        typeof(SolidColorBrush),
         typeof(Browser),
         new PropertyMetadata(Brushes.Black, OnSpinnerColorChanged));
 
-    public Brush SpinnerColor
+    public SolidColorBrush SpinnerColor
     {
-        get { return (Brush)GetValue(SpinnerColorProperty); }
+        get { return (SolidColorBrush)GetValue(SpinnerColorProperty); }
         set { SetValue(SpinnerColorProperty, value); }
     }
 
@@ -36,8 +36,7 @@ public partial class Browser : UserControl
     {
         if (d is Browser browser)
         {
-            // Only a SolidColorBrush passes this cast; any other Brush kind assigned to
-            // SpinnerColor fails here.
+            // The property takes only a SolidColorBrush, the one kind the Spinner accepts.
             browser.Spinner.SpinnerColor = (SolidColorBrush)e.NewValue;
         }
     }

@@ -23,12 +23,11 @@ namespace FenleNex.Win.SharedDependencies.UIComponents
 
 
         /// <summary>
-        /// Converts the new value with ToString, so a null assigned to Value would make this
-        /// callback throw.
+        /// Converts the new value with ToString; a null assigned to Value stays null.
         /// </summary>
         static void OnValuePropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
-            (obj as ValueHolder).Value = args.NewValue.ToString();
+            (obj as ValueHolder).Value = args.NewValue?.ToString();
         }
 
         /// <summary>

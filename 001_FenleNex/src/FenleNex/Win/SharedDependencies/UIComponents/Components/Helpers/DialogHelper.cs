@@ -21,6 +21,8 @@ public static class DialogHelper
         dialog.WindowStartupLocation = WindowStartupLocation.Manual;
 
         var targetPoint = targetOwner.PointToScreen(new Point(0, 0));
+        // PointToScreen gives device pixels; Left and Top are in device-independent units.
+        targetPoint = PresentationSource.FromVisual(targetOwner).CompositionTarget.TransformFromDevice.Transform(targetPoint);
         var targetWidth = targetOwner.ActualWidth;
         var targetHeight = targetOwner.ActualHeight;
         var dialogWidth = dialog.ActualWidth;

@@ -278,8 +278,9 @@ public class LogViewerViewModel : INotifyPropertyChanged, IDisposable
                     // holds the file open for writing.
                     using (var fileStream = new FileStream(_logFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                     {
-                        // If this is the initial load, reset the position
-                        if (initialUpdate)
+                        // If this is the initial load, or the file was truncated or recreated
+                        // shorter than the saved offset, reset the position
+                        if (initialUpdate || _lastFilePosition > fileStream.Length)
                         {
                             _lastFilePosition = 0;
                         }

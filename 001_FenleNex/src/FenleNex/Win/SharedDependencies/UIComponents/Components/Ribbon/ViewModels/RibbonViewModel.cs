@@ -146,7 +146,7 @@ public class RibbonViewModel : INotifyPropertyChanged
     {
         if (ribbonInfo.RunningVersion != null)
         {
-            var versionText = ribbonInfo.RunningVersion.Build == 0 ? $"{ribbonInfo.RunningVersion.Major}.{ribbonInfo.RunningVersion.Minor}" : $"{ribbonInfo.RunningVersion.Major}.{ribbonInfo.RunningVersion.Minor}.{ribbonInfo.RunningVersion.Build}";
+            var versionText = ribbonInfo.RunningVersion.Build <= 0 ? $"{ribbonInfo.RunningVersion.Major}.{ribbonInfo.RunningVersion.Minor}" : $"{ribbonInfo.RunningVersion.Major}.{ribbonInfo.RunningVersion.Minor}.{ribbonInfo.RunningVersion.Build}";
             var ribbonType = ribbonInfo.RibbonReleaseType == RibbonReleaseType.ALPHA ? $"- α ({ribbonInfo.RunningVersion.Revision})" : ribbonInfo.RibbonReleaseType == RibbonReleaseType.BETA ? $"- β" : string.Empty;
 
             // A non-empty override replaces the whole beta text, version included; it is ignored
