@@ -1,3 +1,6 @@
+using FenleNex.Win.SharedDependencies.Utilities.Messenger;
+using Ixveno.Helpers;
+using Ixveno.ViewModels;
 using Ixveno.WorkspaceImportWizard;
 using Workspaces;
 
@@ -36,5 +39,23 @@ public class WorkspaceImportTests : IDisposable
         await import.ScanAsync();
 
         Assert.Empty(import.WorkspacesToImport!);
+    }
+
+    [Fact]
+    public async Task FinishedScanPutsItsWorkspacesInTheBoundList()
+    {
+        Folder("Alpha", "Avid Projects");
+        var import = new WorkspaceImport(_root);
+        await import.ScanAsync();
+        var list = new WorkspaceImportListViewModel();
+        var changed = new List<string?>();
+        list.PropertyChanged += (_, e) => changed.Add(e.PropertyName);
+
+        Messenger.Send(new WorkspaceImportScanningFinishedMessage(import));
+
+        Assert.Contains(nameof(WorkspaceImportListViewModel.WorkspacesToImport), changed);
+        Assert.Contains(nameof(WorkspaceImportListViewModel.AnyWorkspacesFound), changed);
+        Assert.Equal(["Alpha"], list.WorkspacesToImport.Select(workspace => workspace.DisplayName));
+        list.Dispose();
     }
 }

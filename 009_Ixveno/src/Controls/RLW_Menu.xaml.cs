@@ -32,6 +32,8 @@ namespace Ixveno.Controls;
 
 public partial class RLW_Menu : UserControl, INotifyPropertyChanged
 {
+	private static readonly log4net.ILog m_Logger = log4net.LogManager.GetLogger(typeof(RLW_Menu));
+
 	public string MenuAboutHeader => string.Format(Localization.Localized.MenuAboutHeader, "Ixveno");
 
 	/// <summary>
@@ -181,8 +183,9 @@ public partial class RLW_Menu : UserControl, INotifyPropertyChanged
 			WorkspaceImport importWorkspace = new(workspaceFolderPath);
 			await importWorkspace.StartWizardAsync();
 		}
-		catch
+		catch (Exception ex)
 		{
+			m_Logger.Error($"Importing workspaces from {workspaceFolderPath} failed", ex);
 		}
 	}
 
@@ -207,6 +210,7 @@ public partial class RLW_Menu : UserControl, INotifyPropertyChanged
 	{
 		OnPropertyChanged("ShowMenuItemLicense");
 		OnPropertyChanged("ShowWorkspaceMenuItems");
+		OnPropertyChanged(nameof(ShowMenuItemCheckForUpdates));
 	}
 
 	private void SettingProvider_PropertyChanged(object? sender, PropertyChangedEventArgs e)

@@ -57,7 +57,7 @@ public class InputField : System.ComponentModel.INotifyPropertyChanged
         bool inputValid = !string.IsNullOrEmpty(m_Value) || !Mandatory;
         if (ValidationRule != null)
         {
-            inputValid = ValidationRule.Validate(m_Value, null).IsValid;
+            inputValid = inputValid && ValidationRule.Validate(m_Value, null).IsValid;
         }
 
         InputValid = inputValid;

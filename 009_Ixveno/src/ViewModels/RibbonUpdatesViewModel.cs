@@ -73,6 +73,12 @@ namespace Ixveno.ViewModels
             if(e.PropertyName == "AvailableUpdatesCount")
             {
                 ShowRibbon = SettingProvider.Instance.GetSetting("CheckForUpdatesOnStartupEnabled").GetValue<bool>() && SettingProvider.Instance.UpdatesAvailable;
+                if (ShowRibbon)
+                {
+                    // Shown for a minute from the report
+                    _timer.Stop();
+                    _timer.Start();
+                }
                 OnPropertyChanged("RibbonText");
             }
         }
