@@ -121,8 +121,8 @@ public partial class ItemsProvider : IItemsProvider
             .Where(static item => item is IVolume)
             .Cast<IVolume>()
             .FirstOrDefault(volume => workspace.Mapping.StartsWith(volume.DriveLetter) ||
-                                      (workspace.Mapping.StartsWith(volume.Mapping) &&
-                                       !string.IsNullOrEmpty(volume.Mapping)));
+                                      (!string.IsNullOrEmpty(volume.Mapping) &&
+                                       workspace.Mapping.StartsWith(volume.Mapping)));
 
         if (mappedVolume == null) return;
 
@@ -143,8 +143,8 @@ public partial class ItemsProvider : IItemsProvider
             .Where(static item => item is IVolume)
             .Cast<IVolume>()
             .FirstOrDefault(volume => workspace.Mapping.StartsWith(volume.DriveLetter) ||
-                                      (workspace.Mapping.StartsWith(volume.Mapping) &&
-                                       !string.IsNullOrEmpty(volume.Mapping)));
+                                      (!string.IsNullOrEmpty(volume.Mapping) &&
+                                       workspace.Mapping.StartsWith(volume.Mapping)));
 
         if (mappedVolume == null) return;
 
@@ -167,8 +167,8 @@ public partial class ItemsProvider : IItemsProvider
             .Where(static item => item is IVolume)
             .Cast<IVolume>()
             .FirstOrDefault(volume => workspace.Mapping.StartsWith(volume.DriveLetter) ||
-                                      (workspace.Mapping.StartsWith(volume.Mapping) &&
-                                       !string.IsNullOrEmpty(volume.Mapping)));
+                                      (!string.IsNullOrEmpty(volume.Mapping) &&
+                                       workspace.Mapping.StartsWith(volume.Mapping)));
 
         if (mappedVolume == null) return;
 
@@ -193,8 +193,8 @@ public partial class ItemsProvider : IItemsProvider
                 .Where(static item => item is IVolume)
                 .Cast<IVolume>()
                 .FirstOrDefault(volume => workspace.Mapping.StartsWith(volume.DriveLetter) ||
-                                          (workspace.Mapping.StartsWith(volume.Mapping) &&
-                                           !string.IsNullOrEmpty(volume.Mapping)));
+                                          (!string.IsNullOrEmpty(volume.Mapping) &&
+                                           workspace.Mapping.StartsWith(volume.Mapping)));
 
             if (mappedVolume != null)
             {

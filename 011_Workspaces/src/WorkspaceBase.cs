@@ -93,7 +93,8 @@ namespace Workspaces
                 }
                 else
                 {
-                    Registry.CurrentUser.CreateSubKey($@"SOFTWARE\Microsoft\Windows\CurrentVersion\Explorer\DriveIcons\{driveLetter}\DefaultLabel").SetValue("", System.IO.Path.GetFileName(path.TrimEnd('\\')));
+                    using RegistryKey createdKey = Registry.CurrentUser.CreateSubKey($@"SOFTWARE\Microsoft\Windows\CurrentVersion\Explorer\DriveIcons\{driveLetter}\DefaultLabel");
+                    createdKey.SetValue("", System.IO.Path.GetFileName(path.TrimEnd('\\')));
                 }
             }
         }

@@ -129,6 +129,12 @@ public class EnabledByStorageModel : EnabledByStorageBase, System.ComponentModel
 
     private void Workspace_PropertyChanged(object sender, PropertyChangedEventArgs e)
     {
+        // A Reset (Clear) names no removed items, so a workspace no longer listed unsubscribes here.
+        if (sender is EnabledByStorageWorkspaceModel workspace && _workspaces?.Contains(workspace) != true)
+        {
+            workspace.PropertyChanged -= Workspace_PropertyChanged;
+            return;
+        }
         NotifyPropertyChanged(nameof(Workspaces));
     }
 
