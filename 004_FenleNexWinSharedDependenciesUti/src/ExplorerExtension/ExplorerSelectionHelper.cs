@@ -77,11 +77,16 @@ namespace FenleNex.Win.SharedDependencies.Utilities.ExplorerExtension
         /// <param name="path">the selected path</param>
         public void AddSelectedPath(string path)
         {
-            _selectedPathsTemp.Add(path);
-            // Resetting the tick count restarts the quiet period, so every new path delays
-            // processing until no further path arrives for the whole window.
-            _counter = 0;
-            _timer.Start();
+            // The list is locked against the timer thread, so a path that arrives while a batch
+            // is processed waits and then starts the next batch instead of being cleared with it.
+            lock (_selectedPathsTemp)
+            {
+                _selectedPathsTemp.Add(path);
+                // Resetting the tick count restarts the quiet period, so every new path delays
+                // processing until no further path arrives for the whole window.
+                _counter = 0;
+                _timer.Start();
+            }
         }
 
         /// <summary>
@@ -89,16 +94,20 @@ namespace FenleNex.Win.SharedDependencies.Utilities.ExplorerExtension
         /// </summary>
         private void OnTimerElapsed(object sender, ElapsedEventArgs e)
         {
-            _counter++;
-            // The timer ticks every 10 ms, so more than 50 ticks without a new path means about
-            // half a second of quiet, e.g. 51 × 10 ms = 510 ms, before the collected paths are
-            // processed.
-            if (_counter > 50)
+            lock (_selectedPathsTemp)
             {
-                // The timer is stopped before processing so that a collected batch is processed
-                // once, not again on the next tick.
-                _timer.Stop();
-                ProcessSelectedPaths();
+                _counter++;
+                // The timer ticks every 10 ms, so more than 50 ticks without a new path means about
+                // half a second of quiet, e.g. 51 × 10 ms = 510 ms, before the collected paths are
+                // processed. A tick raised before the timer stopped finds the list empty and does
+                // nothing.
+                if (_counter > 50 && _selectedPathsTemp.Count > 0)
+                {
+                    // The timer is stopped before processing so that a collected batch is processed
+                    // once, not again on the next tick.
+                    _timer.Stop();
+                    ProcessSelectedPaths();
+                }
             }
         }
 
@@ -119,13 +128,12 @@ namespace FenleNex.Win.SharedDependencies.Utilities.ExplorerExtension
                     }
                     else
                     {
-                        FileAttributes attributes = File.GetAttributes(_selectedPathsTemp[0]);
                         List<string> selectedItems = GetListOfSelectedItemsInWindowsExplorer(_selectedPathsTemp[0]);
 
-                        // A single folder with no matching window selection is reported as it is;
-                        // otherwise the window's selection, which may be empty, replaces the
-                        // single path.
-                        if (attributes.HasFlag(FileAttributes.Directory) && selectedItems.Count == 0)
+                        // A single file or folder with no matching window selection, e.g. on the
+                        // desktop, is reported as it is; otherwise the window's selection replaces
+                        // the single path.
+                        if (selectedItems.Count == 0)
                         {
                             OnPathsSelected(new ExplorerSelectionHelperEventArgs(_selectedPathsTemp.ToArray()));
                         }
@@ -148,9 +156,10 @@ namespace FenleNex.Win.SharedDependencies.Utilities.ExplorerExtension
             }
             catch (Exception ex)
             {
-                // Any other failure is only logged, so in that case no PathsSelected event is
-                // raised for this batch.
+                // Any other failure is logged and reported through SelectionFailed instead of a
+                // PathsSelected event for this batch.
                 _logger.Error(ex);
+                OnSelectionFailed();
             }
             finally
             {

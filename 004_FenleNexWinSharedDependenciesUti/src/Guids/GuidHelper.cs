@@ -30,7 +30,7 @@ public static class GuidHelper
     public static Guid Combine(params Guid[] guids)
     {
         var counter = 0;
-        var xmd = MD5.Create();
+        using var xmd = MD5.Create();
         // Every GUID but the last is fed as a block so the final one can close the hash. An empty
         // array fails at guids[^1]; a single GUID is hashed alone.
         while (counter < guids.Length - 1)

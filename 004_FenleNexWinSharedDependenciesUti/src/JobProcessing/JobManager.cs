@@ -48,6 +48,8 @@ public sealed class JobManager : IJobManager
         JobNotification notification = new JobAddedNotification([job]);
         await _notificationBus.PublishAsync(notification);
 
+        await PropagateEndedDependencies(job);
+
         return jobIdentifier;
     }
 
@@ -61,19 +63,34 @@ public sealed class JobManager : IJobManager
         {
             // A definition may depend on one listed earlier in the same batch, since each is
             // stored before the next is validated; a duplicate identifier reaches the failed-add
-            // check.
-            foreach (var jobDefinition in jobDefinitionsArray)
+            // check. A definition that fails takes the batch's earlier jobs out again, so none of
+            // them is left stored without being enqueued or announced.
+            List<JobIdentifier> stored = [];
+            try
             {
-                var jobIdentifier = jobDefinition.Identifier;
+                foreach (var jobDefinition in jobDefinitionsArray)
+                {
+                    var jobIdentifier = jobDefinition.Identifier;
 
-                JobManagerExtensions.ValidateDependencies(_jobs, jobDefinition, jobIdentifier);
-                var job = JobManagerExtensions.CreateJobBasedOnDependencies(_jobs, jobDefinition);
+                    JobManagerExtensions.ValidateDependencies(_jobs, jobDefinition, jobIdentifier);
+                    var job = JobManagerExtensions.CreateJobBasedOnDependencies(_jobs, jobDefinition);
 
-                var added = _jobs.TryAdd(jobIdentifier, job);
-                Log.ExceptionIf(
-                    condition: !added,
-                    exceptionMessage: $"Failed to add job {jobIdentifier} to the processing queue."
-                );
+                    var added = _jobs.TryAdd(jobIdentifier, job);
+                    Log.ExceptionIf(
+                        condition: !added,
+                        exceptionMessage: $"Failed to add job {jobIdentifier} to the processing queue."
+                    );
+                    stored.Add(jobIdentifier);
+                }
+            }
+            catch
+            {
+                foreach (var storedIdentifier in stored)
+                {
+                    _jobs.TryRemove(storedIdentifier, out _);
+                }
+
+                throw;
             }
 
             foreach (var jobDefinition in jobDefinitionsArray)
@@ -93,6 +110,11 @@ public sealed class JobManager : IJobManager
                 [.. jobDefinitionsArray.Select(GetJob)]
             );
             await _notificationBus.PublishAsync(notification);
+        }
+
+        foreach (var jobDefinition in jobDefinitionsArray)
+        {
+            await PropagateEndedDependencies(GetJob(jobDefinition.Identifier));
         }
 
         return [.. jobDefinitionsArray.Select(job => job.Identifier)];
@@ -390,6 +412,26 @@ public sealed class JobManager : IJobManager
         await _notificationBus.PublishAsync(notification);
 
         await PropagateToDependents(cancelled);
+    }
+
+    /// <summary>
+    /// A dependency that ends between the choice of a new job's state and its storing cannot see
+    /// the waiting job in its propagation, so its outcome is passed on once the job is stored.
+    /// </summary>
+    private async Task PropagateEndedDependencies(Job? job)
+    {
+        if (job is not WaitingJob waitingJob)
+        {
+            return;
+        }
+
+        foreach (var dependency in waitingJob.Dependencies)
+        {
+            if (_jobs.TryGetValue(dependency, out var dependencyJob) && dependencyJob is ITerminalJob terminalJob)
+            {
+                await PropagateToDependents(terminalJob);
+            }
+        }
     }
 
     private async Task PropagateToDependents(ITerminalJob terminalJob)

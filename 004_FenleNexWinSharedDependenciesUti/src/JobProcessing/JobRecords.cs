@@ -14,6 +14,12 @@ namespace FenleNex.Win.SharedDependencies.Utilities.JobProcessing;
 public abstract record Job(IJobDefinition JobDefinition)
     : IJob
 {
+    /// <summary>
+    /// Used by the states that carry the creation time over from the state before them.
+    /// </summary>
+    protected Job(IJobDefinition jobDefinition, DateTimeOffset created)
+        : this(jobDefinition) => CreationTime = created;
+
     [JsonIgnore]
     public IReadOnlyCollection<JobIdentifier> Dependencies
     {
@@ -50,4 +56,4 @@ public sealed record FaultedJob(IJobDefinition JobDefinition, System.Exception E
 public sealed record BlockedJob(IJobDefinition JobDefinition, JobIdentifier ByJob, ITerminalJob BlockedByJob)
     : Job(JobDefinition), ITerminalJob;
 
-public sealed record CanceledJob(IJobDefinition JobDefinition) : Job(JobDefinition), ITerminalJob;
+public sealed record CanceledJob(IJobDefinition JobDefinition, DateTimeOffset Created) : Job(JobDefinition, Created), ITerminalJob;

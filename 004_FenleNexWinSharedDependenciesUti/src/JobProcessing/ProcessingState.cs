@@ -254,9 +254,17 @@ internal sealed partial class ProcessingState
     }
     private static void DeliverInvokeObserver(ref int next, ref int exit, ref int resume, Exception exception, ref object gate, ref bool lockTaken, ref (Subscription Sub, bool IsAdd) item, ProcessingState state)
     {
-        // The observer runs without the gate. An exception thrown here leaves the delivering flag
-        // set, because the reset happens only on the path where the queue is empty.
-        item.Sub.Observer(item.IsAdd);
+        // The observer runs without the gate. An exception thrown here clears the delivering flag
+        // before it leaves, so a later drain delivers the items still queued.
+        try
+        {
+            item.Sub.Observer(item.IsAdd);
+        }
+        catch
+        {
+            lock (state._gate) state._delivering = false;
+            throw;
+        }
         exit = 4;
         resume = 32;
     }

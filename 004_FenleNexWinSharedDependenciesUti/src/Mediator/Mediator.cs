@@ -17,6 +17,11 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Mediator
             // Every handler registered for this exact notification type is resolved; none
             // registered yields an empty sequence.
             var handlers = _serviceProvider.GetServices<INotificationHandler<TNotification>>();
+
+            foreach (var handler in handlers)
+            {
+                await handler.Handle(notification, cancellationToken);
+            }
         }
     }
 }

@@ -31,9 +31,9 @@ public static class MediatorExtensions
     }
 
     /// <summary>
-    /// Private, so these registrations are reached only from within this class.
+    /// Registers the mediator, the notification bus, its queue and the processor that drains it.
     /// </summary>
-    private static IServiceCollection AddMediatorServices(IServiceCollection services)
+    public static IServiceCollection AddMediatorServices(this IServiceCollection services)
     {
         services.AddSingleton<IMediator, Mediator>();
         services.AddSingleton<INotificationBus, NotificationBus>();

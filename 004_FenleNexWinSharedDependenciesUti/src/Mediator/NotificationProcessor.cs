@@ -18,8 +18,15 @@ public sealed class NotificationProcessor : BackgroundService
 		// finishes. Cancelling stoppingToken ends the loop with an OperationCanceledException.
 		await foreach (var command in _notificationQueue.Reader.ReadAllAsync(stoppingToken))
 		{
-			// An exception thrown by a job is not caught here, so it ends this worker.
-			await command(stoppingToken);
+			// An exception thrown by a job is logged here, so it does not end this worker.
+			try
+			{
+				await command(stoppingToken);
+			}
+			catch (Exception ex)
+			{
+				_logger.LogError(ex, "Error processing a queued notification.");
+			}
 		}
 	}
 

@@ -55,7 +55,7 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Messenger
                 _subscriptions.TryAdd(typeof(TMessage), new ConcurrentBag<Subscription>());
 
                 var subscription = new Subscription(subscriber, action);
-                _subscriptions[typeof(TMessage)].Add(subscription);
+                lock (_subscriptions) _subscriptions[typeof(TMessage)].Add(subscription);
 
                 if (resendLatest)
                 {
@@ -71,7 +71,7 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Messenger
             else
             {
                 var subscription = new Subscription(subscriber, action);
-                _subscriptions[typeof(TMessage)].Add(subscription);
+                lock (_subscriptions) _subscriptions[typeof(TMessage)].Add(subscription);
 
                 if (resendLatest)
                 {
@@ -119,15 +119,20 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Messenger
         /// </param>
         public static void Unsubscribe<TMessage>(object subscriber)
         {
-            if (_subscriptions.TryGetValue(typeof(TMessage), out var subscriptions))
+            // The copy and the swap hold the same lock as the adds in Subscribe, so a subscription
+            // added meanwhile is not left behind in the replaced bag.
+            lock (_subscriptions)
             {
-                // Subscribers are matched by reference, so the same object instance passed to
-                // Subscribe must be passed here; one call removes every subscription it holds for
-                // this type.
-                var suncNew = new ConcurrentBag<Subscription>(subscriptions.Where(s => s.Subscriber != subscriber));
-                // TryUpdate only swaps if the bag is still the one read above; if another thread
-                // replaced it meanwhile, this removal is dropped silently.
-                _subscriptions.TryUpdate(typeof(TMessage), suncNew, subscriptions);
+                if (_subscriptions.TryGetValue(typeof(TMessage), out var subscriptions))
+                {
+                    // Subscribers are matched by reference, so the same object instance passed to
+                    // Subscribe must be passed here; one call removes every subscription it holds for
+                    // this type.
+                    var suncNew = new ConcurrentBag<Subscription>(subscriptions.Where(s => s.Subscriber != subscriber));
+                    // TryUpdate swaps the bag read above, which no other thread can replace while
+                    // the lock is held.
+                    _subscriptions.TryUpdate(typeof(TMessage), suncNew, subscriptions);
+                }
             }
         }
     }

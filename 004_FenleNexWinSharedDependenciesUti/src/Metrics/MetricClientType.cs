@@ -6,6 +6,7 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Metrics
     public enum MetricClientType
     {
         None,
-        PostHog
+        PostHog,
+        Local
     }
 }

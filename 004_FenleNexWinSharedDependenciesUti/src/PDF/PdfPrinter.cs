@@ -178,12 +178,18 @@ namespace FenleNex.Win.SharedDependencies.Utilities.PDF
                 _browserController.CoreWebView2.WebMessageReceived += CoreWebView2_WebMessageReceived;
             }
 
-            // These fields are set again on every call that names messages. The finally block in
-            // GeneratePdfAsync sets them back to null.
+            // These fields are set again on every call, to null when it names no messages, so a
+            // request whose navigation failed leaves no wait behind for the next one. The finally
+            // block in GeneratePdfAsync sets them back to null.
             if (waitForMessages != null && waitForMessages.Length != 0)
             {
                 _messagesToWaitFor = new HashSet<string>(waitForMessages, StringComparer.OrdinalIgnoreCase);
                 _messagesReceivedCompletionSource = new TaskCompletionSource<bool>();
+            }
+            else
+            {
+                _messagesToWaitFor = null;
+                _messagesReceivedCompletionSource = null;
             }
         }
 
@@ -259,9 +265,9 @@ namespace FenleNex.Win.SharedDependencies.Utilities.PDF
             {
                 var directory = Path.GetDirectoryName(_fileName);
 
-                // A file name with no directory part gives an empty directory, and the check below
-                // handles that case.
-                if (!Directory.Exists(directory)) Directory.CreateDirectory(directory);
+                // A file name with no directory part gives an empty directory, which is the current
+                // one and is not created.
+                if (!string.IsNullOrEmpty(directory) && !Directory.Exists(directory)) Directory.CreateDirectory(directory);
 
                 CoreWebView2PrintSettings printSettings = null;
 
@@ -285,6 +291,14 @@ namespace FenleNex.Win.SharedDependencies.Utilities.PDF
                 {
                     _taskCompletionSource.SetResult(false);
                 }
+            }
+            catch (Exception ex)
+            {
+                // A failure here is handed to the caller's await, since the async void handler
+                // that called this method would otherwise lose it and leave the caller waiting.
+                _logger.Error("Error generating PDF.", ex);
+
+                _taskCompletionSource.TrySetException(ex);
             }
             finally
             {

@@ -8,7 +8,7 @@ public class SentryAttachment(string fileName) : IAttachmentContent
 
     protected Stream? _stream;
 
-    public Stream GetStream()
+    public virtual Stream GetStream()
     {
         // The stream is opened on the first call and cached, so later calls return the same stream
         // at its current position.

@@ -2,7 +2,7 @@ namespace FenleNex.Win.SharedDependencies.Utilities.SentryHelper;
 
 public class SentryTestAttachment(string outputPath) : SentryAttachment(outputPath)
 {
-    public new Stream GetStream()
+    public override Stream GetStream()
     {
         byte[] charBuffer = "char buffer"u8.ToArray();
 
