@@ -95,9 +95,9 @@ public static class NetworkPathHelper
     /// <summary>
     /// driveLetter is expected in the "Z:" form, because IsDriveMapped appends a backslash to match
     /// "Z:\". A trailing backslash is trimmed from the share, so "\\srv\share\" becomes
-    /// "\\srv\share".
+    /// "\\srv\share". Returns the error code of the mapping, 0 when it succeeded.
     /// </summary>
-    public static void MapNetworkDrive(string networkPath, string driveLetter)
+    public static int MapNetworkDrive(string networkPath, string driveLetter)
     {
         networkPath = networkPath.TrimEnd('\\');
 
@@ -108,15 +108,15 @@ public static class NetworkPathHelper
         NETRESOURCE networkResource = resource;
 
         // An occupied letter is force-disconnected before mapping, so the new share replaces
-        // whatever was there.
+        // whatever was there; a letter the disconnect could not free makes the mapping fail.
         if (IsDriveMapped(driveLetter))
         {
             DisconnectNetworkDrive(driveLetter, true);
-            WNetAddConnection2(ref networkResource, null, null, 0);
+            return WNetAddConnection2(ref networkResource, null, null, 0);
         }
         else
         {
-            WNetAddConnection2(ref networkResource, null, null, 0);
+            return WNetAddConnection2(ref networkResource, null, null, 0);
         }
     }
 

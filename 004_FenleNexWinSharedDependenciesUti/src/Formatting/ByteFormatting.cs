@@ -42,8 +42,10 @@ public static partial class ByteFormatting
         var sb = new StringBuilder();
         var s = value.Length > 4 ? value.Substring(0, 4) : value;
 
-        // Units come from the digit count of the text, not its value. The MB, GB and TB branches
-        // show only the first four digits without scaling.
+        // Units come from the digit count of the text, not its value. The KB branch shows the whole
+        // value in thousands; the MB, GB and TB branches show only its first four digits, scaled to
+        // the unit, so "1234567" shows as 1.234 MB. From four digits on, text that is not a number
+        // throws.
         switch (value.Length)
         {
             // Also catches an empty string, which shows as just the space and unit.
@@ -53,23 +55,22 @@ public static partial class ByteFormatting
                 sb.Append(I18N._.File_Size_B);
                 break;
             case <= 6:
-                // Throws when the text is not a number.
-                sb.Append(Decimal.Parse(value).ToString(CultureInfo.CurrentUICulture));
+                sb.Append((Decimal.Parse(value) / 1000).ToString(CultureInfo.CurrentUICulture));
                 sb.Append(' ');
                 sb.Append(I18N._.File_Size_KB);
                 break;
             case <= 9:
-                sb.Append(s);
+                sb.Append((Decimal.Parse(s) / (decimal)Math.Pow(10, 10 - value.Length)).ToString(CultureInfo.CurrentUICulture));
                 sb.Append(' ');
                 sb.Append(I18N._.File_Size_MB);
                 break;
             case <= 12:
-                sb.Append(s);
+                sb.Append((Decimal.Parse(s) / (decimal)Math.Pow(10, 13 - value.Length)).ToString(CultureInfo.CurrentUICulture));
                 sb.Append(' ');
                 sb.Append(I18N._.File_Size_GB);
                 break;
             default:
-                sb.Append(s);
+                sb.Append((Decimal.Parse(s) / (decimal)Math.Pow(10, 16 - value.Length)).ToString(CultureInfo.CurrentUICulture));
                 sb.Append(' ');
                 sb.Append(I18N._.File_Size_TB);
                 break;

@@ -47,15 +47,15 @@ public static partial class CharacterFormatting
     /// <returns>The cut name.</returns>
     public static string CutFileName(this string directoryName, string defaultFileName, int cutLength)
     {
-        // Shortening walks up to parent folders until the path fits, then appends the default file
-        // name. That name can make the result longer than cutLength again.
+        // Shortening walks up to parent folders until the path with the default file name appended
+        // fits.
         if (directoryName.Length <= cutLength) return directoryName;
 
         do
         {
-            // Null when the path runs out of parents, which fails on the next length check.
+            // Null when the path runs out of parents, which fails on the next check.
             directoryName = Path.GetDirectoryName(directoryName)!;
-        } while (directoryName.Length > cutLength);
+        } while (Path.Combine(directoryName, defaultFileName).Length > cutLength);
 
         return Path.Combine(directoryName, defaultFileName);
     }

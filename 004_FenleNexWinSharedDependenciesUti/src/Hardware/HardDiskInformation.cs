@@ -45,7 +45,7 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Hardware {
                 if (info == null) {
                     info = GetExtendedDriveInfo(driveLetter);
                     if (info != null) {
-                        m_ExtendedDriveInfoList.Add(info);
+                        (m_ExtendedDriveInfoList ??= new List<ExtendedDiskInfo>()).Add(info);
                     }
                 }
 

@@ -42,15 +42,18 @@ internal sealed class DefaultLucidLinkMacEvidence : ILucidLinkOsEvidence
     public LucidLinkOsEvidence? GetMountControlState(string mountPath) => null;
 
     /// <summary>
-    /// Any path on any resolvable mount yields Confirmed evidence; the device name and type are not
-    /// checked here.
+    /// A path yields Confirmed evidence only on a mount whose file system type and device name are
+    /// those of LucidLink 3's local SMB mount.
     /// </summary>
     public LucidLinkOsEvidence? GetNetworkVolumeState(string path)
     {
         if (!OperatingSystem.IsMacOS())
             return null;
 
-        if (!TryGetMount(path, out var mountPath, out _, out _))
+        if (!TryGetMount(path, out var mountPath, out var deviceName, out var fileSystemType))
+            return null;
+
+        if (!LucidLinkMacMounts.IsLucidLink3LocalSmbMount(fileSystemType!, deviceName!))
             return null;
 
         return new LucidLinkOsEvidence(

@@ -202,10 +202,10 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Hardware.StorageIdentificati
                     continue;
                 }
 
-                // Columns split on single spaces and drop empties, so a cell holding a space, such
-                // as a path "My Drive", splits into extra columns and shifts the second value.
-                var columns = line
-                     .Split(' ')
+                // Columns are split on tabs or runs of two or more spaces, so a cell holding a
+                // single space, such as a path "My Drive", stays one column.
+                var columns = Regex
+                     .Split(line, @"\t|\s{2,}")
                      .Where(column => !string.IsNullOrWhiteSpace(column))
                      .ToArray();
 

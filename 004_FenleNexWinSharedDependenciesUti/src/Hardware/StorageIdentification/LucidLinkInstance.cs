@@ -1,6 +1,6 @@
 namespace FenleNex.Win.SharedDependencies.Utilities.Hardware.StorageIdentification
 {
-    internal sealed record LucidLinkInstance(string Generation, string FilespaceId, string Fsuid, string FilespaceName, string WorkspaceId, string WorkspaceName, string MountPath, string Source, string InstanceId, string ReadOnly)
+    internal sealed record LucidLinkInstance(string Generation, string FilespaceId, string Fsuid, string FilespaceName, string WorkspaceId, string WorkspaceName, string MountPath, string Source, string InstanceId, string ReadOnly, string? DriveLetter = null)
     {
         public LucidLinkInstance Merge(LucidLinkInstance other)
         {
@@ -17,7 +17,8 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Hardware.StorageIdentificati
                 MountPath = Prefer(MountPath, other.MountPath),
                 Source = Prefer(Source, other.Source),
                 InstanceId = Prefer(InstanceId, other.InstanceId),
-                ReadOnly = Prefer(ReadOnly, other.ReadOnly)
+                ReadOnly = Prefer(ReadOnly, other.ReadOnly),
+                DriveLetter = Prefer(DriveLetter, other.DriveLetter)
             };
         }
 

@@ -19,7 +19,7 @@ internal sealed class LucidLinkProvider : IStorageIdentityProvider
     /// </summary>
     public LucidLinkProvider(ILucidLinkOsEvidence? osEvidence = null, IEnumerable<ILucidLinkCli>? clis = null)
     {
-        _osEvidence = osEvidence ?? new LucidLinkOsEvidence();
+        _osEvidence = osEvidence ?? new DefaultLucidLinkOsEvidence();
         // The list is copied once, so a lazy enumerable from DI is not re-run for each
         // identification. An explicitly empty sequence leaves no CLI, and every call then ends in
         // the fallback result.

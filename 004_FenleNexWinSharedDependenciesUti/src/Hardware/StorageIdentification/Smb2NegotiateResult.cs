@@ -21,5 +21,5 @@ internal sealed record Smb2NegotiateResult(
     /// Detail may be null, so callers must not assume a failure always carries a reason.
     /// </summary>
     public static Smb2NegotiateResult Failed(string? detail) =>
-        new(IdentificationOutcome.Failed, null, detail);
+        new(IdentificationOutcome.Unreachable, null, detail);
 }

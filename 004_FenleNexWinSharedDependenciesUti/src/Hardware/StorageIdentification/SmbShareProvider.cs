@@ -81,7 +81,7 @@ internal sealed class SmbShareProvider : IStorageIdentityProvider
         Smb2NegotiateResult response = await _client.Connect(smbPath.Server, smbPath.Share, ct).ConfigureAwait(false);
         // The diagnostics are still returned on failure, so callers can see which UNC path was
         // attempted.
-        if (response.Outcome != IdentificationOutcome.Resolved)
+        if (response.Outcome != IdentificationOutcome.Identified)
             return new StorageIdentityResult(response.Outcome, null, response.Detail, diagnostics);
 
         StorageIdentity identity = new(
@@ -96,7 +96,7 @@ internal sealed class SmbShareProvider : IStorageIdentityProvider
                 new Fingerprint(StorageSignalKind.ServerFingerprint, response.ServerFingerprint, Participates: false)
             ]);
 
-        return new StorageIdentityResult(IdentificationOutcome.Resolved, identity, response.Detail, diagnostics);
+        return new StorageIdentityResult(IdentificationOutcome.Identified, identity, response.Detail, diagnostics);
     }
 
     /// <summary>

@@ -44,5 +44,6 @@ public enum IdentityScope
 {
     HostLocal,
     CrossPlatformMedia,
-    ProviderGlobal
+    ProviderGlobal,
+    SmbShare
 }

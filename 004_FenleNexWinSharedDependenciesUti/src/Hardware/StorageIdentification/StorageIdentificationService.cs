@@ -44,7 +44,7 @@ public sealed class StorageIdentificationService : IStorageIdentificationService
                 return result;
             }
 
-            foreach (var entry in result.Evidence)
+            foreach (var entry in result.Evidence ?? new Dictionary<string, string>())
             {
                 // Keys are prefixed with the provider's type name so providers using the same key
                 // don't overwrite each other.

@@ -21,11 +21,5 @@ public sealed record StorageIdentity(
 public sealed record StorageIdentityResult(
     IdentificationOutcome Outcome,
     StorageIdentity? Identity = null,
-    string? Detail = null)
-{
-    /// <summary>
-    /// Optional name-value map set separately from the positional values, so it can be attached
-    /// with an object initializer after construction.
-    /// </summary>
-    public IReadOnlyDictionary<string, string>? Doctor { get; init; }
-}
+    string? Detail = null,
+    IReadOnlyDictionary<string, string>? Evidence = null);
