@@ -142,10 +142,10 @@ namespace DriveMonitoring
         {
             lock (_mediaChangeWatcher_EventArrivedLock)
             {
-                var obj = e.NewEvent;
-                var targetDrive = (ManagementBaseObject)obj["TargetInstance"];
+                var newEvent = e.NewEvent;
+                var targetDrive = (ManagementBaseObject)newEvent["TargetInstance"];
 
-                var eventType = obj.ClassPath.ClassName;
+                var eventType = newEvent.ClassPath.ClassName;
 
                 if (eventType == "__InstanceCreationEvent")
                 {
