@@ -101,7 +101,7 @@ namespace DriveMonitoring
 
         public async Task<List<DriveInfo>> ScanMountedDrives()
         {
-            var task = Task.Run(() =>
+            return await Task.Run(() =>
             {
                 var drives = new List<DriveInfo>();
                 var searcher = new ManagementObjectSearcher("SELECT * FROM Win32_LogicalDisk");
@@ -134,8 +134,6 @@ namespace DriveMonitoring
                 
                 return drives;
             });
-
-            return await task;
         }
 
         private void _mediaConnectWatcher_EventArrived(object sender, EventArrivedEventArgs e)
