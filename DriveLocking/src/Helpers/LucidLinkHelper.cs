@@ -17,8 +17,8 @@ namespace DriveLocking.Helpers
 
         private static async Task<string> GetVersionAsync(string cliCommand)
         {
-            var (successParse, version, output) = await ExecuteCommandWithTimeoutAsync(true, cliCommand, "--version");
-            if (!successParse)
+            var (success, exitCode, output) = await ExecuteCommandWithTimeoutAsync(true, cliCommand, "--version");
+            if (!success)
             {
                 _logger.Error("Couldn't get lucid version");
                 return null;
