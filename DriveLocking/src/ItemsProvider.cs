@@ -58,15 +58,14 @@ public partial class ItemsProvider : IItemsProvider
     {
         lock (_lockGetItems)
         {
-            var collection = _items;
-            var count = collection.Count;
+            var count = _items.Count;
             var itemsList = new List<IItem>(count);
             CollectionsMarshal.SetCount(itemsList, count);
 
             var span = CollectionsMarshal.AsSpan(itemsList);
             var i = 0;
 
-            foreach (var item in collection)
+            foreach (var item in _items)
             {
                 span[i] = item;
                 i++;
