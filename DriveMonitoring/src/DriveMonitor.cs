@@ -101,7 +101,7 @@ namespace DriveMonitoring
 
         public async Task<List<DriveInfo>> ScanMountedDrives()
         {
-            var task = Task.Run(() =>
+            return await Task.Run(() =>
             {
                 var drives = new List<DriveInfo>();
                 var searcher = new ManagementObjectSearcher("SELECT * FROM Win32_LogicalDisk");
@@ -134,18 +134,16 @@ namespace DriveMonitoring
                 
                 return drives;
             });
-
-            return await task;
         }
 
         private void _mediaConnectWatcher_EventArrived(object sender, EventArrivedEventArgs e)
         {
             lock (_mediaChangeWatcher_EventArrivedLock)
             {
-                var obj = e.NewEvent;
-                var targetDrive = (ManagementBaseObject)obj["TargetInstance"];
+                var newEvent = e.NewEvent;
+                var targetDrive = (ManagementBaseObject)newEvent["TargetInstance"];
 
-                var eventType = obj.ClassPath.ClassName;
+                var eventType = newEvent.ClassPath.ClassName;
 
                 if (eventType == "__InstanceCreationEvent")
                 {
