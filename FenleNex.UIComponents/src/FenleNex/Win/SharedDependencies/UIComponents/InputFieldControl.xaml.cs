@@ -51,22 +51,22 @@ public partial class InputFieldControl : UserControl
     {
         if (DataContext is InputField)
         {
-            var value = DataContext as InputField;
-            value.PropertyChanged += InputDetails_PropertyChanged;
+            var inputField = DataContext as InputField;
+            inputField.PropertyChanged += InputDetails_PropertyChanged;
             // Assigning DefaultValue runs validation. Because the handler is subscribed first, the
             // InputValid change reaches it, but the error stays hidden because the control is
             // still pristine.
-            value.Value = value.DefaultValue;
-            txtInput.PlaceHolder = value.CueBanner;
-            txtInput.Text = value.DefaultValue;
-            ValidationHelpText.Text = value.ValidationHelpText;
+            inputField.Value = inputField.DefaultValue;
+            txtInput.PlaceHolder = inputField.CueBanner;
+            txtInput.Text = inputField.DefaultValue;
+            ValidationHelpText.Text = inputField.ValidationHelpText;
             // Places the caret after the prefilled text.
             txtInput.CaretIndex = txtInput.Text.Length;
             // Equal minimum and maximum lines fix the box's height. Only a multi-line field takes
             // Enter as a newline.
-            txtInput.MinLines = value.NumberOfLines;
-            txtInput.MaxLines = value.NumberOfLines;
-            if (value.NumberOfLines > 1)
+            txtInput.MinLines = inputField.NumberOfLines;
+            txtInput.MaxLines = inputField.NumberOfLines;
+            if (inputField.NumberOfLines > 1)
                 txtInput.AcceptsReturn = true;
         }
     }
