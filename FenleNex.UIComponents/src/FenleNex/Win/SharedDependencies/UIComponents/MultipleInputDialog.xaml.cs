@@ -246,10 +246,10 @@ namespace FenleNex.Win.SharedDependencies.UIComponents
         /// </summary>
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            var simpleText = _inputDetails.FirstOrDefault(field => string.IsNullOrEmpty(field.DefaultValue));
-            if (simpleText != null)
+            var firstEmptyField = _inputDetails.FirstOrDefault(field => string.IsNullOrEmpty(field.DefaultValue));
+            if (firstEmptyField != null)
             {
-                simpleText.Focus();
+                firstEmptyField.Focus();
             }
         }
     }
