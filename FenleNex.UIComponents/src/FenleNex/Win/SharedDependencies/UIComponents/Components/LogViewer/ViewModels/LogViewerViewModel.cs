@@ -129,9 +129,9 @@ public class LogViewerViewModel : INotifyPropertyChanged, IDisposable
             {
                 // Reading the value's text and parsing it accepts both a numeric value and a
                 // numeric string; a missing value yields the null default.
-                var key = Microsoft.Win32.Registry.GetValue(@"HKEY_CURRENT_USER\"
+                var value = Microsoft.Win32.Registry.GetValue(@"HKEY_CURRENT_USER\"
                     + RegistryKeyPath + appName, RegistrySettingName, null);
-                if (key != null && int.TryParse(key.ToString(), out int parsed) && parsed > 0)
+                if (value != null && int.TryParse(value.ToString(), out int parsed) && parsed > 0)
                 {
                     return parsed;
                 }
