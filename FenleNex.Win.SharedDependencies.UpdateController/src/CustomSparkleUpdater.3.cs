@@ -1,8 +1,0 @@
-using NetSparkleUpdater;
-
-namespace FenleNex.Win.SharedDependencies.UpdateController
-{
-    public partial class CustomSparkleUpdater : SparkleUpdater
-    {
-    }
-}
