@@ -224,7 +224,7 @@ public class UpdateController : Interfaces.IUpdateController
         var signatureVerifier = new DSAChecker(_securityMode, _publicKey, null);
         // Each call replaces the stored UI instance, or clears it when no UI is launched.
         _updateUI = launchUi ? _updateUIFactory?.CreateUpdateUIFactory(_windowsWebView2UserDataFolder) : null;
-        var sparkclUpdater = new CustomSparkleUpdater(appcastUrl, signatureVerifier, _assembly.Location)
+        var sparkleUpdater = new CustomSparkleUpdater(appcastUrl, signatureVerifier, _assembly.Location)
         {
             LogWriter = new LogWriter(LogWriterOutputMode.Console | LogWriterOutputMode.Trace),
             // Assign custom UI
@@ -234,11 +234,11 @@ public class UpdateController : Interfaces.IUpdateController
         // With this flag set (the appcast is not reachable over HTTP), appcast data comes from a
         // local file through LocalFileAppCastDownloader when the URL is a file, else from the copy
         // embedded in this assembly.
-        if (stableRelease) sparkclUpdater.AppCastDataDownloader = new Uri(appcastUrl).IsFile
+        if (stableRelease) sparkleUpdater.AppCastDataDownloader = new Uri(appcastUrl).IsFile
             ? new LocalFileAppCastDownloader()
             : new EmbeddedResourceAppCastDownloader();
 
-        return sparkclUpdater;
+        return sparkleUpdater;
     }
 
     public async Task<List<SparkleVersionInformation>> GetVersions()
