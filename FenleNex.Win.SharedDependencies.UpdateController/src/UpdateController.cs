@@ -219,7 +219,7 @@ public class UpdateController : Interfaces.IUpdateController
         return GetNewerVersions(currentVersion, !betaUpdatesEnabled, versions);
     }
 
-    protected SparkleUpdater? GetSparkleUpdater(string appcastUrl, bool launchUi = true, bool stableRelease = true)
+    protected SparkleUpdater? GetSparkleUpdater(string appcastUrl, bool launchUi = true, bool useLocalAppcast = true)
     {
         var signatureVerifier = new DSAChecker(_securityMode, _publicKey, null);
         // Each call replaces the stored UI instance, or clears it when no UI is launched.
@@ -234,7 +234,7 @@ public class UpdateController : Interfaces.IUpdateController
         // With this flag set (the appcast is not reachable over HTTP), appcast data comes from a
         // local file through LocalFileAppCastDownloader when the URL is a file, else from the copy
         // embedded in this assembly.
-        if (stableRelease) sparkleUpdater.AppCastDataDownloader = new Uri(appcastUrl).IsFile
+        if (useLocalAppcast) sparkleUpdater.AppCastDataDownloader = new Uri(appcastUrl).IsFile
             ? new LocalFileAppCastDownloader()
             : new EmbeddedResourceAppCastDownloader();
 
