@@ -267,9 +267,7 @@ public class UpdateController : Interfaces.IUpdateController
             request.Headers.Range = new RangeHeaderValue(0, 0);
 
             var response = await client.SendAsync(request);
-            var isConnected = response.IsSuccessStatusCode || response.StatusCode == System.Net.HttpStatusCode.PartialContent;
-
-            return isConnected;
+            return response.IsSuccessStatusCode || response.StatusCode == System.Net.HttpStatusCode.PartialContent;
         }
         catch
         {
