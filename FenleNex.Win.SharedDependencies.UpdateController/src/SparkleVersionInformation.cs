@@ -48,8 +48,7 @@ namespace FenleNex.Win.SharedDependencies.UpdateController
             // for the other three parts.
             get
             {
-                int major = this.Version.Major;
-                return major.ToString();
+                return this.Version.Major.ToString();
             }
         }
 
@@ -62,8 +61,7 @@ namespace FenleNex.Win.SharedDependencies.UpdateController
             // all.
             get
             {
-                int minor = this.Version.Minor;
-                return minor.ToString();
+                return this.Version.Minor.ToString();
             }
         }
 
@@ -76,8 +74,7 @@ namespace FenleNex.Win.SharedDependencies.UpdateController
             // "-1" for "1.2".
             get
             {
-                int build = this.Version.Build;
-                return build.ToString();
+                return this.Version.Build.ToString();
             }
         }
 
@@ -90,8 +87,7 @@ namespace FenleNex.Win.SharedDependencies.UpdateController
             // "-1" rather than "0".
             get
             {
-                int revision = this.Version.Revision;
-                return revision.ToString();
+                return this.Version.Revision.ToString();
             }
         }
 
