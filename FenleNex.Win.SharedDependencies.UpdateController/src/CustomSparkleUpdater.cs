@@ -12,11 +12,10 @@ namespace FenleNex.Win.SharedDependencies.UpdateController
     public partial class CustomSparkleUpdater : SparkleUpdater
     {
         /// <summary>
-        /// Failure reasons are cast from raw enum values so the same codes reach
-        /// RaiseInstallUpdateFailed.
+        /// The failure reasons this class hands to RaiseInstallUpdateFailed.
         /// </summary>
-        private const InstallUpdateFailureReason UnknownInstallerFormatReason = (InstallUpdateFailureReason)2;
-        private const InstallUpdateFailureReason InstallerStartFailedReason = (InstallUpdateFailureReason)3;
+        private const InstallUpdateFailureReason UnknownInstallerFormatReason = InstallUpdateFailureReason.InstallerFormatUnknown;
+        private const InstallUpdateFailureReason InstallerStartFailedReason = InstallUpdateFailureReason.InstallerFailedToStart;
 
         //This is the main part that actually installs the install items.
         protected override async Task RunDownloadedInstaller(string downloadFilePath)

@@ -26,7 +26,7 @@ namespace NetSparkleUpdater.Enums
         RemindMeLater,
     }
 
-    /// <summary>The callers cast the raw values 2 and 3.</summary>
+    /// <summary>Only the values 2 and 3, the two the update controller raises.</summary>
     public enum InstallUpdateFailureReason
     {
         InstallerFormatUnknown = 2,
