@@ -1,4 +1,4 @@
-// Stand-in for NetSparkleUpdater's app cast downloaders: the local-file one 006 names, and the
+// Stand-in for NetSparkleUpdater's app cast downloaders: the local-file one the update controller names, and the
 // default one that fetches an http, https or file URL.
 using NetSparkleUpdater.Interfaces;
 

@@ -1,5 +1,5 @@
-// Stand-in for NetSparkleUpdater's enums, with only the members the update controller (006) and
-// its WPF dialog (002) use.
+// Stand-in for NetSparkleUpdater's enums, with only the members the update controller and
+// its WPF dialog use.
 namespace NetSparkleUpdater.Enums
 {
     /// <summary>How strictly downloads are checked against their signature.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for NetSparkleUpdater's event types, with only the members 006 and 002 use.
+// Stand-in for NetSparkleUpdater's event types, with only the members the update controller and its WPF dialog use.
 using System.Diagnostics;
 using NetSparkleUpdater.Enums;
 

@@ -1,4 +1,4 @@
-// Stand-in for NetSparkleUpdater's interfaces, with only the members 006 and 002 implement or use.
+// Stand-in for NetSparkleUpdater's interfaces, with only the members the update controller and its WPF dialog implement or use.
 using NetSparkleUpdater.Events;
 
 namespace NetSparkleUpdater.Interfaces

@@ -1,5 +1,5 @@
-// Stand-in for NetSparkleUpdater's updater, with only the members the update controller (006) and
-// its WPF dialog (002) use: it reads the app cast, compares its versions with the reference
+// Stand-in for NetSparkleUpdater's updater, with only the members the update controller and
+// its WPF dialog use: it reads the app cast, compares its versions with the reference
 // assembly's, drives the update UI, downloads the update file, checks its signature and hands the
 // file to RunDownloadedInstaller.
 using System.Diagnostics;
