@@ -412,8 +412,8 @@ namespace FenleNex.Win.SharedDependencies.UpdateController.UI.WPF
                 CurrentItem = updates.First();
 
                 // The Version constructor throws if the appcast version string cannot be parsed.
-                var currentAppVersion = new Version(CurrentItem.Version);
-                Description = string.Format(Localized.UpdateDescription, _applicationName, FormatVersion(currentAppVersion, _applicationVersion), FormatVersion(_applicationVersion, currentAppVersion));
+                var availableVersion = new Version(CurrentItem.Version);
+                Description = string.Format(Localized.UpdateDescription, _applicationName, FormatVersion(availableVersion, _applicationVersion), FormatVersion(_applicationVersion, availableVersion));
                 _updateDialog.LoadReleaseNotes(CurrentItem.ReleaseNotesLink);
             }
         }
