@@ -63,7 +63,7 @@ namespace FenleNex.Win.SharedDependencies.UpdateController.UI.WPF
 
             // The encoded form is stored because NavigationStarting compares against it exactly;
             // storing the raw URL would send the first navigation to the external browser.
-            _ReleaseNotesUrl = url;
+            _releaseNotesUrl = url;
 
             // Browser setup and navigation run through the application dispatcher, because
             // WebView2 objects may only be used on the UI thread.
@@ -129,7 +129,7 @@ namespace FenleNex.Win.SharedDependencies.UpdateController.UI.WPF
         private void ReleaseNotesBrowser_NavigationStarting(object? sender, CoreWebView2NavigationStartingEventArgs e)
         {
             // Check if Url is diff than Url originally set and force click into new browser window / tab
-            if (e.Uri.ToString() != _ReleaseNotesUrl)
+            if (e.Uri.ToString() != _releaseNotesUrl)
             {
                 // Open a new browser window to the URL
                 FileFolderHelper.ShowUrlInWindowsDefaultBrowser(e.Uri.ToString());
@@ -196,7 +196,7 @@ namespace FenleNex.Win.SharedDependencies.UpdateController.UI.WPF
         /// Holds the URL after the character replacements; NavigationStarting uses it as the only
         /// address allowed to load inside the dialog.
         /// </summary>
-        private string _ReleaseNotesUrl;
+        private string _releaseNotesUrl;
         private string _appName;
         private string _userDataFolder;
         /// <summary>
