@@ -103,22 +103,22 @@ namespace FenleNex.Win.SharedDependencies.UpdateController.UI.WPF
         /// </summary>
         private void MigrateLegacyCacheFolderLocation(string userDataFolder)
         {
-            var currentCachedEboWebFolder = Path.Combine(_appDataPath, _appName, "EBWebView");
-            var newCachedEboWebFolder = Path.Combine(userDataFolder, "EBWebView");
-            if (!Directory.Exists(currentCachedEboWebFolder))
+            var oldEBWebViewFolder = Path.Combine(_appDataPath, _appName, "EBWebView");
+            var newEBWebViewFolder = Path.Combine(userDataFolder, "EBWebView");
+            if (!Directory.Exists(oldEBWebViewFolder))
                 return;
 
-            if (!Directory.Exists(newCachedEboWebFolder))
+            if (!Directory.Exists(newEBWebViewFolder))
             {
                 // Directory.Move needs the parent of the destination to exist, so the cache folder
                 // is created first.
                 if (!Directory.Exists(userDataFolder))
                     Directory.CreateDirectory(userDataFolder);
-                Directory.Move(currentCachedEboWebFolder, newCachedEboWebFolder);
+                Directory.Move(oldEBWebViewFolder, newEBWebViewFolder);
             }
             else
             {
-                Directory.Delete(currentCachedEboWebFolder, true);
+                Directory.Delete(oldEBWebViewFolder, true);
             }
         }
 
