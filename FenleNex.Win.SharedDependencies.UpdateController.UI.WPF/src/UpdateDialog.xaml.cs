@@ -63,7 +63,7 @@ namespace FenleNex.Win.SharedDependencies.UpdateController.UI.WPF
 
             // The encoded form is stored because NavigationStarting compares against it exactly;
             // storing the raw URL would send the first navigation to the external browser.
-            _ReleaseNotesUrl = url;
+            _releaseNotesUrl = url;
 
             // Browser setup and navigation run through the application dispatcher, because
             // WebView2 objects may only be used on the UI thread.
@@ -103,22 +103,22 @@ namespace FenleNex.Win.SharedDependencies.UpdateController.UI.WPF
         /// </summary>
         private void MigrateLegacyCacheFolderLocation(string userDataFolder)
         {
-            var currentCachedEboWebFolder = Path.Combine(_appDataPath, _appName, "EBWebView");
-            var newCachedEboWebFolder = Path.Combine(userDataFolder, "EBWebView");
-            if (!Directory.Exists(currentCachedEboWebFolder))
+            var oldEBWebViewFolder = Path.Combine(_appDataPath, _appName, "EBWebView");
+            var newEBWebViewFolder = Path.Combine(userDataFolder, "EBWebView");
+            if (!Directory.Exists(oldEBWebViewFolder))
                 return;
 
-            if (!Directory.Exists(newCachedEboWebFolder))
+            if (!Directory.Exists(newEBWebViewFolder))
             {
                 // Directory.Move needs the parent of the destination to exist, so the cache folder
                 // is created first.
                 if (!Directory.Exists(userDataFolder))
                     Directory.CreateDirectory(userDataFolder);
-                Directory.Move(currentCachedEboWebFolder, newCachedEboWebFolder);
+                Directory.Move(oldEBWebViewFolder, newEBWebViewFolder);
             }
             else
             {
-                Directory.Delete(currentCachedEboWebFolder, true);
+                Directory.Delete(oldEBWebViewFolder, true);
             }
         }
 
@@ -129,7 +129,7 @@ namespace FenleNex.Win.SharedDependencies.UpdateController.UI.WPF
         private void ReleaseNotesBrowser_NavigationStarting(object? sender, CoreWebView2NavigationStartingEventArgs e)
         {
             // Check if Url is diff than Url originally set and force click into new browser window / tab
-            if (e.Uri.ToString() != _ReleaseNotesUrl)
+            if (e.Uri.ToString() != _releaseNotesUrl)
             {
                 // Open a new browser window to the URL
                 FileFolderHelper.ShowUrlInWindowsDefaultBrowser(e.Uri.ToString());
@@ -196,7 +196,7 @@ namespace FenleNex.Win.SharedDependencies.UpdateController.UI.WPF
         /// Holds the URL after the character replacements; NavigationStarting uses it as the only
         /// address allowed to load inside the dialog.
         /// </summary>
-        private string _ReleaseNotesUrl;
+        private string _releaseNotesUrl;
         private string _appName;
         private string _userDataFolder;
         /// <summary>

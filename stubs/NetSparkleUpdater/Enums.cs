@@ -1,5 +1,5 @@
-// Stand-in for NetSparkleUpdater's enums, with only the members the update controller (006) and
-// its WPF dialog (002) use.
+// Stand-in for NetSparkleUpdater's enums, with only the members the update controller and
+// its WPF dialog use.
 namespace NetSparkleUpdater.Enums
 {
     /// <summary>How strictly downloads are checked against their signature.</summary>
@@ -26,7 +26,7 @@ namespace NetSparkleUpdater.Enums
         RemindMeLater,
     }
 
-    /// <summary>The callers cast the raw values 2 and 3.</summary>
+    /// <summary>Only the values 2 and 3, the two the update controller raises.</summary>
     public enum InstallUpdateFailureReason
     {
         InstallerFormatUnknown = 2,
