@@ -90,7 +90,7 @@ namespace Service
                 m_Logger.Debug($"Connection established with message of type: '{identifier}'");
                 // The SID is sent only after the connection succeeds, so the service can tell
                 // which user's files to swap.
-                await client.SendMessageAsync<string>(GedSid());
+                await client.SendMessageAsync<string>(GetSid());
                 bool response = await client.RecieveMessageAsync<bool>();
                 ServiceSwappedFiles = response;
                 m_Logger.Debug($"Client recieved message: '{response}'");
@@ -117,7 +117,7 @@ namespace Service
                 m_Logger.Debug($"Client 'IxvenoService' waiting for connection");
                 client.Connect(identifier);
                 m_Logger.Debug($"Connection established with message of type: '{identifier}'");
-                client.SendMessage<string>(GedSid());
+                client.SendMessage<string>(GetSid());
                 bool response = client.RecieveMessage<bool>();
                 m_Logger.Debug($"Client recieved message: '{response}'");
             } catch (Exception ex) {
@@ -148,7 +148,7 @@ namespace Service
         /// form, such as "S-1-5-…". A failed translation throws, and the swap methods catch and log
         /// that.
         /// </summary>
-        private string GedSid()
+        private string GetSid()
         {
             var account = new NTAccount(WindowsIdentity.GetCurrent().Name);
             var sid = (SecurityIdentifier)account.Translate(typeof(SecurityIdentifier));
