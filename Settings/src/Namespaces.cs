@@ -1,4 +1,4 @@
-// Namespaces that 014's files import and use nothing from.
+// Namespaces that this part's files import and use nothing from.
 namespace Utilities.ExitCodes { }
 namespace Utilities.Conversion.Extensions { }
 namespace FenleNex.Utilities.Misc { }
