@@ -1,4 +1,4 @@
-// Stand-in for MahApps.Metro's TextBoxHelper (not served here): only SetWatermark, which 009's
+// Stand-in for MahApps.Metro's TextBoxHelper (not served here): only SetWatermark, which the program's
 // InputFieldControl calls. The cue text is drawn over the empty text box and goes once text is
 // typed. See the README, stand-ins.
 using System.Globalization;
