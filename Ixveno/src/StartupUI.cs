@@ -51,9 +51,9 @@ namespace Ixveno
                 ProcessOnLicenseChangeAsync();
             }, DispatcherPriority.Normal);
         }
-        private void M_MainControl_Closing(object sender, Int32 timeout = 0)
+        private void MainWindow_ClosingToTray(object sender, Int32 timeout = 0)
         {
-            CloseTotray(timeout);
+            CloseToTray(timeout);
         }
 
         private void ActivateWindow()
@@ -64,7 +64,7 @@ namespace Ixveno
         protected override void ConfigureMainWindow()
         {
             m_MainWindow = new MainWindow();
-            m_MainWindow.ClosingToTray += M_MainControl_Closing;
+            m_MainWindow.ClosingToTray += MainWindow_ClosingToTray;
             OpenMainWindow = new TrayCommand(ExecuteOpenMainWindow, CanExecuteOpenMainWindow);
             _trayIcon!.LeftClickCommand = OpenMainWindow;
             CommandAutomationProvider.Instance.Owner = m_MainWindow;
@@ -133,7 +133,7 @@ namespace Ixveno
         {
             ShowStartupWindowOrPopupOnTrayIconLocation();
         }
-        private async void CloseTotray(Int32 timeout = 0)
+        private async void CloseToTray(Int32 timeout = 0)
         {
             await Task.Delay(timeout).ContinueWith((t) =>
             {
