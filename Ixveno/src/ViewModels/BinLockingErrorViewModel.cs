@@ -13,10 +13,10 @@ namespace Ixveno.ViewModels
 
         public BinLockingErrorViewModel()
         {
-            BinLockingErrorQuitClick = new RelayCommand(MissingMediaComposerQuit);
+            BinLockingErrorQuitClick = new RelayCommand(Quit);
         }
 
-        private void MissingMediaComposerQuit()
+        private void Quit()
         {
             Application.Current?.Dispatcher.Invoke(Application.Current.Shutdown);
         }
