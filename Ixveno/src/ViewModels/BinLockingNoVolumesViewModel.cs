@@ -29,12 +29,12 @@ namespace Ixveno.ViewModels
 
         public BinLockingNoVolumesViewModel()
         {
-            ItemsProvider.Instance.ItemsChanged += LockableItems_CollectionChanged;
+            ItemsProvider.Instance.ItemsChanged += ItemsProvider_ItemsChanged;
 
             CreateWorkspaceClick = new RelayCommand(CreateWorkspace);
         }
 
-        private void LockableItems_CollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
+        private void ItemsProvider_ItemsChanged(object? sender, NotifyCollectionChangedEventArgs e)
         {
             // Items change on the drive monitor's and the workspaces' threads; pages are made on the UI thread.
             if (ItemsProvider.Instance.AnyLockableItems())
