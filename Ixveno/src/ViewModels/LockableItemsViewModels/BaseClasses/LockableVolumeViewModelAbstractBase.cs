@@ -150,11 +150,11 @@ namespace Ixveno.ViewModels.LockableItemsViewModels.BaseClasses
 		protected LockableVolumeViewModelAbstractBase(IItem volume) : base(volume)
 		{
 			this.IsDiskWritable = LockableItemViewModelAbstractBase.IsRootDiskWritable(Volume.Path);
-			this.IgnoreVolumeForUserClick = new RelayCommand(new Action(this.IgnoreVolumeForUser));
-			this.UnignoreVolumeForUserClick = new RelayCommand(new Action(this.UnignoreVolumeForUser));
-			this.IgnoreVolumeForStorageClick = new RelayCommand(new Action(this.IgnoreVolumeForStorage));
-			this.UnignoreVolumeForStorageClick = new RelayCommand(new Action(this.UnignoreVolumeForStorage));
-			((INotifyPropertyChanged)Volume).PropertyChanged += Volume_PropertyChanged;
+			this.IgnoreVolumeForUserClick = new RelayCommand(this.IgnoreVolumeForUser);
+			this.UnignoreVolumeForUserClick = new RelayCommand(this.UnignoreVolumeForUser);
+			this.IgnoreVolumeForStorageClick = new RelayCommand(this.IgnoreVolumeForStorage);
+			this.UnignoreVolumeForStorageClick = new RelayCommand(this.UnignoreVolumeForStorage);
+			Volume.PropertyChanged += Volume_PropertyChanged;
 		}
 
 		void Volume_PropertyChanged(object sender, PropertyChangedEventArgs e)
