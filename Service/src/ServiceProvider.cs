@@ -91,7 +91,7 @@ namespace Service
                 // The SID is sent only after the connection succeeds, so the service can tell
                 // which user's files to swap.
                 await client.SendMessageAsync<string>(GedSid());
-                bool response = await client.RecieveMessageAsync<bool>();
+                bool response = await client.ReceiveMessageAsync<bool>();
                 ServiceSwappedFiles = response;
                 m_Logger.Debug($"Client recieved message: '{response}'");
             } catch (Exception ex) {
@@ -118,7 +118,7 @@ namespace Service
                 client.Connect(identifier);
                 m_Logger.Debug($"Connection established with message of type: '{identifier}'");
                 client.SendMessage<string>(GedSid());
-                bool response = client.RecieveMessage<bool>();
+                bool response = client.ReceiveMessage<bool>();
                 m_Logger.Debug($"Client recieved message: '{response}'");
             } catch (Exception ex) {
                 m_Logger.Error($"Exception occured in SwapFilesOnExit. Message: {ex.Message}");

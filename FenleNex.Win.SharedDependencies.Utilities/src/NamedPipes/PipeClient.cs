@@ -14,7 +14,7 @@ public class PipeClient : PipeBase {
         var bytes = ToBytes(message);
         _client.Write(bytes, 0, bytes.Length);
     }
-    public T RecieveMessage<T>() {
+    public T ReceiveMessage<T>() {
         var bytes = ReadBytes(_client);
         return ToObject<T>(bytes);
     }
@@ -27,7 +27,7 @@ public class PipeClient : PipeBase {
         });
     }
     // does the same but async
-    public async Task<T> RecieveMessageAsync<T>() {
+    public async Task<T> ReceiveMessageAsync<T>() {
         var bytes = await Task.Run(() => ReadBytes(_client));
         return ToObject<T>(bytes);
     }
