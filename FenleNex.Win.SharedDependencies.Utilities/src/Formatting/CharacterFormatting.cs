@@ -9,7 +9,7 @@ public static partial class CharacterFormatting
     /// <summary>
     /// Remove pointed and trims value.
     /// </summary>
-    public static string RemovePointedTrimed(this string value)
+    public static string RemovePointedTrimmed(this string value)
     {
         // Trailing periods are removed after whitespace, so "name. " becomes "name" while "name ."
         // keeps its inner space as "name ".
@@ -19,7 +19,7 @@ public static partial class CharacterFormatting
     /// <summary>
     /// Trims value.
     /// </summary>
-    public static string Trimed(this string value)
+    public static string Trimmed(this string value)
     {
         return value.Trim();
     }
