@@ -128,10 +128,10 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Messenger
                     // Subscribers are matched by reference, so the same object instance passed to
                     // Subscribe must be passed here; one call removes every subscription it holds for
                     // this type.
-                    var suncNew = new ConcurrentBag<Subscription>(subscriptions.Where(s => s.Subscriber != subscriber));
+                    var remaining = new ConcurrentBag<Subscription>(subscriptions.Where(s => s.Subscriber != subscriber));
                     // TryUpdate swaps the bag read above, which no other thread can replace while
                     // the lock is held.
-                    _subscriptions.TryUpdate(typeof(TMessage), suncNew, subscriptions);
+                    _subscriptions.TryUpdate(typeof(TMessage), remaining, subscriptions);
                 }
             }
         }
