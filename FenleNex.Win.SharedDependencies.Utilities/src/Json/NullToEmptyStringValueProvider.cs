@@ -17,14 +17,14 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Json
 
         public object GetValue(object target)
         {
-            object obj1 = this._MemberInfo.GetValue(target);
-            object obj2;
+            object value = this._MemberInfo.GetValue(target);
+            object result;
             // Only string properties are changed; null values of other types pass through as null.
-            if (this._MemberInfo.PropertyType != typeof(string) || obj1 != null)
-                obj2 = obj1;
+            if (this._MemberInfo.PropertyType != typeof(string) || value != null)
+                result = value;
             else
-                obj2 = new string(new char[0].ToArray());
-            return obj2;
+                result = new string(new char[0].ToArray());
+            return result;
         }
 
         public void SetValue(object target, object value)
