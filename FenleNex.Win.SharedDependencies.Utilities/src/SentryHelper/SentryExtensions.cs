@@ -14,7 +14,7 @@ internal static class SentryExtensions
         {
             get
             {
-                string MessageB;
+                string subject;
 
                 try
                 {
@@ -23,22 +23,22 @@ internal static class SentryExtensions
                     if (sentryEvent.OriginalException is not null &&
                         !string.IsNullOrEmpty(sentryEvent.OriginalException.Message))
                     {
-                        MessageB = sentryEvent.OriginalException.Message;
+                        subject = sentryEvent.OriginalException.Message;
                     }
                     else
                     {
                         // The SDK name takes precedence over the formatted event message whenever
                         // it is set.
-                        MessageB = sentryEvent.Sdk.Name ?? sentryEvent.Message?.Formatted ?? "An error has occurred";
+                        subject = sentryEvent.Sdk.Name ?? sentryEvent.Message?.Formatted ?? "An error has occurred";
                     }
                 }
                 catch (Exception e)
                 {
                     // Any failure while reading the event turns into that failure's own message.
-                    MessageB = e.Message ?? "An error has occurred";
+                    subject = e.Message ?? "An error has occurred";
                 }
 
-                return MessageB;
+                return subject;
             }
         }
 
