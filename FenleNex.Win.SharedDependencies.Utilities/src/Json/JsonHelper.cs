@@ -68,14 +68,14 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Json
                     case '"':
                         sb.Append(c);
                         bool escaped = false;
-                        int index2 = i;
+                        int index = i;
                         // Counts the backslashes just before this quote: an odd number means the
                         // quote is escaped and stays inside the string, an even number (e.g.
                         // "\\\\" followed by a quote) closes it.
-                        while (index2 > 0 && (s[index2 - 1] == '\\'))
+                        while (index > 0 && (s[index - 1] == '\\'))
                         {
                             escaped = !escaped;
-                            index2--;
+                            index--;
                         }
                         if (!escaped)
                         {
