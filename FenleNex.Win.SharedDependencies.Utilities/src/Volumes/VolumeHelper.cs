@@ -123,13 +123,13 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Volumes
         /// </summary>
         static bool SendLockVolume(ref int state, ref int flow, ref int resumeState, ref uint bytesReturned, IntPtr handle)
         {
-            bool br = DeviceHelper.DeviceIoControl(handle, DeviceHelper.FSCTL_LOCK_VOLUME, IntPtr.Zero, 0u, IntPtr.Zero, 0u, out bytesReturned, IntPtr.Zero);
-            if (!br)
+            bool succeeded = DeviceHelper.DeviceIoControl(handle, DeviceHelper.FSCTL_LOCK_VOLUME, IntPtr.Zero, 0u, IntPtr.Zero, 0u, out bytesReturned, IntPtr.Zero);
+            if (!succeeded)
             {
                 throw new Win32Exception(Marshal.GetLastWin32Error());
             }
             flow = 0;
-            return br;
+            return succeeded;
         }
 
         /// <summary>
@@ -149,13 +149,13 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Volumes
 
         static bool SendEjectMedia(ref int state, ref int flow, ref int resumeState, ref uint bytesReturned, IntPtr handle)
         {
-            bool br = DeviceHelper.DeviceIoControl(handle, DeviceHelper.IOCTL_STORAGE_EJECT_MEDIA, IntPtr.Zero, 0u, IntPtr.Zero, 0u, out bytesReturned, IntPtr.Zero);
-            if (!br)
+            bool succeeded = DeviceHelper.DeviceIoControl(handle, DeviceHelper.IOCTL_STORAGE_EJECT_MEDIA, IntPtr.Zero, 0u, IntPtr.Zero, 0u, out bytesReturned, IntPtr.Zero);
+            if (!succeeded)
             {
                 throw new Win32Exception(Marshal.GetLastWin32Error());
             }
             flow = 0;
-            return br;
+            return succeeded;
         }
 
 
@@ -263,10 +263,10 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Volumes
         static bool StartDriveLookup(ref int state, ref int flow, ref int resumeState, Exception exception, ref IEnumerator<DriveInfo> drives, ref bool isReady, string drive)
         {
             // Only ready drives are enumerated, so a drive with no media never matches.
-            IEnumerator<DriveInfo> e2 = (from r in DriveInfo.GetDrives()
+            IEnumerator<DriveInfo> readyDrives = (from r in DriveInfo.GetDrives()
                                          where r.IsReady
                                          select r).GetEnumerator();
-            drives = e2;
+            drives = readyDrives;
             state = 21;
             return false;
         }
@@ -316,13 +316,13 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Volumes
 
         static bool SendDismountVolume(ref int state, ref int flow, ref int resumeState, ref uint bytesReturned, IntPtr handle)
         {
-            bool br = DeviceHelper.DeviceIoControl(handle, DeviceHelper.FSCTL_DISMOUNT_VOLUME, IntPtr.Zero, 0u, IntPtr.Zero, 0u, out bytesReturned, IntPtr.Zero);
-            if (!br)
+            bool succeeded = DeviceHelper.DeviceIoControl(handle, DeviceHelper.FSCTL_DISMOUNT_VOLUME, IntPtr.Zero, 0u, IntPtr.Zero, 0u, out bytesReturned, IntPtr.Zero);
+            if (!succeeded)
             {
                 throw new Win32Exception(Marshal.GetLastWin32Error());
             }
             flow = 0;
-            return br;
+            return succeeded;
         }
 
 
@@ -438,13 +438,13 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Volumes
 
         static bool SendUnlockVolume(ref int state, ref int flow, ref int resumeState, ref uint bytesReturned, IntPtr handle)
         {
-            bool br = DeviceHelper.DeviceIoControl(handle, DeviceHelper.FSCTL_UNLOCK_VOLUME, IntPtr.Zero, 0u, IntPtr.Zero, 0u, out bytesReturned, IntPtr.Zero);
-            if (!br)
+            bool succeeded = DeviceHelper.DeviceIoControl(handle, DeviceHelper.FSCTL_UNLOCK_VOLUME, IntPtr.Zero, 0u, IntPtr.Zero, 0u, out bytesReturned, IntPtr.Zero);
+            if (!succeeded)
             {
                 throw new Win32Exception(Marshal.GetLastWin32Error());
             }
             flow = 0;
-            return br;
+            return succeeded;
         }
 
 
