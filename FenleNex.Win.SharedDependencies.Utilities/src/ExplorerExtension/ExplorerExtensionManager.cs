@@ -157,8 +157,8 @@ public static partial class ExplorerExtensionManager
         // therefore does not abort registration.
         RegistryKey registryKey = Registry.CurrentUser.OpenSubKey(keyPath, true) ?? Registry.CurrentUser.CreateSubKey(keyPath);
         openedKey = registryKey;
-        RegistryKey registryKey2 = openedKey;
-        key = registryKey2;
+        RegistryKey scopedKey = openedKey;
+        key = scopedKey;
         state = 15;
     }
 
