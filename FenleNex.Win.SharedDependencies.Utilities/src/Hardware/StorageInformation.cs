@@ -170,13 +170,13 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Hardware
 			{
 				//For each collection, populate an ExtendedDriveInfo
 				//item and add it to the collection
-				var returnvalue = new ExtendedStorageInformation(AccessType.UserAccess, string.Empty, string.Empty, string.Empty, string.Empty);
+				var driveInfo = new ExtendedStorageInformation(AccessType.UserAccess, string.Empty, string.Empty, string.Empty, string.Empty);
 
 				//Populate all of the fields of the ExtendedStorageInformation object
-				returnvalue.WindowsNt = true;
+				driveInfo.WindowsNt = true;
 				try
 				{
-					returnValue.Add(returnvalue);
+					returnValue.Add(driveInfo);
 				}
 				catch (Exception e)
 				{
