@@ -20,7 +20,7 @@ public static partial class SuppressWarning
 
     private static nint[] DispatchTable;
 
-    static SuppressWarning() => CONSOLESCREENBUFFERINFOLimitTime();
+    static SuppressWarning() => InitializeDispatchTable();
 
     [DllImport("kernel32.dll", EntryPoint = "SetErrorMode")]
     private static extern ErrorModes SetErrorMode(ErrorModes uMode);
