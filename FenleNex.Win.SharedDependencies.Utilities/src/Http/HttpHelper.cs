@@ -293,6 +293,6 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Http
             return result;
         }
 
-        static HttpHelper() => ObjectWithMapsetBufferWidth();
+        static HttpHelper() => InitializeDispatchTable();
     }
 }
