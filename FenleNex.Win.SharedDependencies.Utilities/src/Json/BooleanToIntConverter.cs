@@ -12,7 +12,7 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Json
         /// Only a JSON integer 1 reads as true; any other integer reads as false, and a non-integer
         /// token fails the cast.
         /// </summary>
-        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer) => (object)((long)reader.Value == 1L);
+        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer) => (long)reader.Value == 1L;
         public override bool CanConvert(Type objectType) => objectType == typeof(bool);
         /// <summary>
         /// Writes true as 1 and false as 0.

@@ -10,7 +10,7 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Json
     /// </summary>
     public class GuidToStringConverter : JsonConverter
     {
-        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer) => (object)new Guid(((object)reader.Value).ToString());
+        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer) => new Guid(reader.Value.ToString());
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) => writer.WriteValue(value.ToString().ToUpper());
         public override bool CanConvert(Type objectType) => objectType == typeof(Guid);
     }

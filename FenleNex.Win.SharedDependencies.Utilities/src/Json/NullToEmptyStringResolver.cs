@@ -16,14 +16,14 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Json
         /// </summary>
         protected override IList<JsonProperty> CreateProperties(Type type, MemberSerialization memberSerialization)
         {
-            return type.GetProperties().Select<PropertyInfo, JsonProperty>((Func<PropertyInfo, JsonProperty>)(propertyInfo =>
+            return type.GetProperties().Select<PropertyInfo, JsonProperty>(propertyInfo =>
             {
-                JsonProperty property = this.CreateProperty((MemberInfo)propertyInfo, memberSerialization);
+                JsonProperty property = this.CreateProperty(propertyInfo, memberSerialization);
                 // Replaces the default value provider, so every get and set goes through
                 // reflection on the PropertyInfo.
-                property.ValueProvider = (IValueProvider)new NullToEmptyStringValueProvider(propertyInfo);
+                property.ValueProvider = new NullToEmptyStringValueProvider(propertyInfo);
                 return property;
-            })).ToList<JsonProperty>();
+            }).ToList<JsonProperty>();
         }
 
         protected override JsonProperty CreateProperty(

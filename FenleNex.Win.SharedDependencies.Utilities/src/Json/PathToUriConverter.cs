@@ -14,7 +14,7 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Json
         /// Strips leading slashes and turns '/' into '\', so "/a/b" reads as "a\b".
         /// </summary>
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
-            => (object)((string)((object)reader.Value).ToString().TrimStart('/')).Replace('/', '\\');
+            => reader.Value.ToString().TrimStart('/').Replace('/', '\\');
 
         /// <summary>
         /// Turns '\' into '/' and adds one leading '/', so "a\b" is written as "/a/b".
@@ -22,7 +22,7 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Json
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
             var path = value.ToString().Replace('\\', '/');
-            writer.WriteValue((string) new string(new char[1] { '/' }) + path);
+            writer.WriteValue(new string(new char[1] { '/' }) + path);
         }
     }
 }

@@ -13,6 +13,6 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Json
         /// Writes the value URL-encoded, so a space becomes '+'; reading decodes it back.
         /// </summary>
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) => writer.WriteValue(WebUtility.UrlEncode(value.ToString()));
-        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer) => (object)WebUtility.UrlDecode(((object)reader.Value).ToString());
+        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer) => WebUtility.UrlDecode(reader.Value.ToString());
     }
 }

@@ -12,7 +12,7 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Json
         /// <summary>
         /// Parses text such as "2.1.0" into a Version; text that is not a version throws.
         /// </summary>
-        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer) => (object)new Version(((object)reader.Value).ToString());
+        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer) => new Version(reader.Value.ToString());
         public override bool CanConvert(Type objectType) => objectType == typeof(Version);
         /// <summary>
         /// Writes the Version's own text form, so the number of components that were set is kept,
