@@ -64,15 +64,13 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Metrics
                             _clientType = MetricClientType.PostHog;
                             // The whole server response is handed on, so the PostHog client
                             // configures itself from the same payload that enabled it.
-                            var _initializedIMetricClient = CreatePostHogClient(service_response);
-                            return _initializedIMetricClient;
+                            return CreatePostHogClient(service_response);
                         }
                         else
                         {
                             _logger.Info($"Analytics is Disabled for {_server} - using local logging");
                             _clientType = MetricClientType.Local;
-                            var _initializedIMetricClient = new LocalLogMetricClient();
-                            return _initializedIMetricClient;
+                            return new LocalLogMetricClient();
                         }
                     }
 
@@ -82,16 +80,14 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Metrics
                 {
                     _logger.Warn($"Failed to fetch analytics feature flags {_server}: {response.StatusCode}");
                     _clientType = MetricClientType.Local;
-                    var _initializedIMetricClient = new LocalLogMetricClient();
-                    return _initializedIMetricClient;
+                    return new LocalLogMetricClient();
                 }
             }
             catch (Exception ex)
             {
                 _logger.Warn($"Error checking analytics feature {_server}: {ex.Message}");
                 _clientType = MetricClientType.Local;
-                var _initializedIMetricClient = new LocalLogMetricClient();
-                return _initializedIMetricClient;
+                return new LocalLogMetricClient();
             }
         }
 
@@ -148,8 +144,7 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Metrics
 
         private IMetricClient CreatePostHogClient(JToken service_response)
         {
-            var _initializedIMetricClient = new PostHogMetricClient(service_response, _logger);
-            return _initializedIMetricClient;
+            return new PostHogMetricClient(service_response, _logger);
         }
 
         /// <summary>
