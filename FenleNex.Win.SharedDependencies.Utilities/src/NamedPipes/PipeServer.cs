@@ -45,7 +45,6 @@ public class PipeServer : PipeBase
     public T ReceiveMessage<T>()
     {
         var bytes = ReadBytes(_server);
-        var obj = ToObject<T>(bytes);
-        return obj;
+        return ToObject<T>(bytes);
     }
 }
