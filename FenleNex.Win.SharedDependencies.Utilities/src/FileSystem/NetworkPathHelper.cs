@@ -105,18 +105,17 @@ public static class NetworkPathHelper
         resource.ResourceType = ResourceType.RESOURCETYPE_DISK;
         resource.LocalName = driveLetter;
         resource.RemoteName = networkPath;
-        NETRESOURCE networkResource = resource;
 
         // An occupied letter is force-disconnected before mapping, so the new share replaces
         // whatever was there; a letter the disconnect could not free makes the mapping fail.
         if (IsDriveMapped(driveLetter))
         {
             DisconnectNetworkDrive(driveLetter, true);
-            return WNetAddConnection2(ref networkResource, null, null, 0);
+            return WNetAddConnection2(ref resource, null, null, 0);
         }
         else
         {
-            return WNetAddConnection2(ref networkResource, null, null, 0);
+            return WNetAddConnection2(ref resource, null, null, 0);
         }
     }
 
@@ -167,8 +166,7 @@ public static class NetworkPathHelper
             }
             else
             {
-                string remotePath = remoteName.ToString();
-                uncPath = remotePath;
+                uncPath = remoteName.ToString();
             }
         }
         catch (Exception)
