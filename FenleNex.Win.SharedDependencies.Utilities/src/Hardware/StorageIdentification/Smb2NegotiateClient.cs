@@ -151,8 +151,7 @@ internal sealed class Smb2NegotiateClient
 
         // The server GUID sits at body offset 8, that is 64 + 8 = 72.
         var guidBytes = response.AsSpan(72, 16).ToArray();
-        var serverGuid = new Guid(guidBytes);
-        return serverGuid;
+        return new Guid(guidBytes);
     }
 
     private static async Task<byte[]> ReadExactAsync(NetworkStream stream, int length, CancellationToken ct)
