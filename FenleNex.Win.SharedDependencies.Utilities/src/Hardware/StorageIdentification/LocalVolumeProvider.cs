@@ -111,7 +111,7 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Hardware.StorageIdentificati
             // dictionary. The result carries no error text.
             identity = LocalVolumeIdentitySelection.SelectWindows(ReadWindowsStorageMetadata(mountPoint, volumeName, volumeGuid, details), details);
             exit = 0;
-            return new StorageIdentityResult(IdentificationOutcome.Identified, identity, (string)null, (IReadOnlyDictionary<string, string>)details);
+            return new StorageIdentityResult(IdentificationOutcome.Identified, identity, null, (IReadOnlyDictionary<string, string>)details);
         }
 
         private static StorageIdentityResult IdentifyStepReturn(ref int next, ref int exit, ref int resume, Exception? error, ref string mountPoint, ref object? scratch, ref Dictionary<string, string?> pending, ref Dictionary<string, string?>? details, ref StorageIdentityResult result, ref string? volumeName, ref string volumeGuid, ref StorageIdentity identity, string path)
@@ -415,7 +415,7 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Hardware.StorageIdentificati
 
         private static ManagementObject PartitionSearchStepReadCurrent(ref int next, ref int exit, ref int resume, Exception? error, ref string filter, ref object? scratch, ref ManagementObjectSearcher? searcher, ref ManagementObjectCollection.ManagementObjectEnumerator enumerator, ref ManagementObject current, ref ManagementObject result, string driveLetter, string volumeRoot)
         {
-            current = (ManagementObject)(object)enumerator.Current;
+            current = (ManagementObject)enumerator.Current;
             // With a non-null filter the flow goes to step 81. With a null filter it jumps two
             // steps, to 83.
             next = ((filter != null) ? 0 : 1) * 2 + 81;
