@@ -130,7 +130,7 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Settings
 
             // Both bounds are exclusive, so decimal.MinValue and decimal.MaxValue are reported as
             // failures.
-            if (value > -79228162514264337593543950335M && value < 79228162514264337593543950335M)
+            if (value > decimal.MinValue && value < decimal.MaxValue)
             {
                 return true;
             }
