@@ -96,8 +96,8 @@ public static class OSVersionInfo
     {
         // Reads the build from Environment.OSVersion; the value depends on how the runtime reports
         // the host OS.
-        var windows = System.Environment.OSVersion.Version.Build;
+        var build = System.Environment.OSVersion.Version.Build;
         status = 0;
-        return windows;
+        return build;
     }
 }
