@@ -97,8 +97,8 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Credentials
         {
             // The read is null when the target has no saved entry; step 1 builds the tuple, step 2
             // sets it to null.
-            var Tmp = CredentialManager.ReadCredential(target);
-            credential = Tmp;
+            var stored = CredentialManager.ReadCredential(target);
+            credential = stored;
             next = (credential != null ? 0 : 1) * 1 + 1;
             return default;
         }
@@ -111,8 +111,8 @@ namespace FenleNex.Win.SharedDependencies.Utilities.Credentials
 
         private static bool ReadCredentialForOutputs(ref int next, ref int exit, ref int jump, System.Exception exception, ref Credential credential, ref bool result, ref System.Exception caught, ref object context, ref string userName, ref string password, string target)
         {
-            var Tmp = CredentialManager.ReadCredential(target);
-            credential = Tmp;
+            var stored = CredentialManager.ReadCredential(target);
+            credential = stored;
             // A null credential goes to step 7, the not-found path; any other goes to step 8,
             // which copies the user name and password.
             next = (credential == null ? 0 : 1) * 1 + 7;
